@@ -1,0 +1,37 @@
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace Ixvira.SmartRevit.Utils
+{
+    public static class ReflectionUtils
+    {
+        /// <summary>
+        /// Returns only the first type assignable to T in the assembly's declaration order, which
+        /// can be T itself when T is declared there; null if none. GetTypes throws if any type
+        /// fails to load.
+        /// </summary>
+        public static Type GetInterfaceImplementations<T>(Assembly assembly)
+        {
+            var allTypes = assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t));
+            return allTypes.FirstOrDefault();
+        }
+
+        public static Type FindType(Assembly assembly, string typeName)
+        {
+            // Matches the simple name only, so types with the same name in different namespaces
+            // are ambiguous and the first one wins.
+            var allTypes = assembly.GetTypes().Where(type => type.Name == typeName);
+            return allTypes.FirstOrDefault();
+        }
+
+        public static MethodInfo GetMethod<T>(string name)
+        {
+            var type = typeof (T);
+            // Finds only non-public instance methods; public or static methods with this name
+            // return null.
+            var methodInfo = type.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            return methodInfo;
+        }
+    }
+}
