@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml.Linq;
 using Ac.Dock.Api.Model;
 using Ac.Dock.Api.Model.Apps;
-using Ac.Gui;
 using Ac.Gui.Forms;
 using Ac.Mui;
 using Ixvira.SmartRevit.Controllers;

@@ -5,7 +5,6 @@ using Ac.Mui;
 using Ixvira.SmartRevit.Models;
 using Ixvira.SmartRevit.Utils;
 using Microsoft.Deployment.WindowsInstaller;
-using SmartInstallerAndRunner;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -14,7 +13,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using Ac.Dock.Api.Domain.Consts;
 
 namespace Ixvira.SmartRevit.Controllers
 {

@@ -1,7 +1,7 @@
 using Ac.Dock.AppRemover.Model;
 using Ac.Dock.AppRemover.Utils;
 using Ixvira.SmartRevit.Models;
-using Ixvira.SmartRevit.Views.Ribbon;
+using static Ixvira.SmartRevit.Views.Ribbon;
 using Microsoft.Deployment.WindowsInstaller;
 using Microsoft.Win32;
 using System;

@@ -12,8 +12,8 @@ using Microsoft.Win32;
 using Ac.Dock.Api.Model.Apps;
 using Ac.Dock.AppRemover.Utils;
 using Ixvira.SmartRevit.Models;
-using Ac.Dock.Api.Model.Apps.Service;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 
 namespace Ixvira.SmartRevit.Controllers
 {

@@ -1,4 +1,3 @@
-using Ac.Dock.Api;
 using Ac.Dock.Api.Model.Apps;
 using Ixvira.SmartRevit.Controllers;
 using Ixvira.SmartRevit.Utils;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using ClientInfo;
 using Ixvira.SmartRevit.Models.Activation;
 using Ixvira.SmartRevit.Utils;
 using Ixvira.SmartRevit.Views.WPF;

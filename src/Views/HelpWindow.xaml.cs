@@ -1,6 +1,5 @@
 using System.Dynamic;
 using Ixvira.SmartRevit.Controllers;
-using Ixvira.SmartRevit.ExtensionCommands;
 using Ixvira.SmartRevit.Models;
 using Ixvira.SmartRevit.Utils;
 using Ixvira.SmartRevit.Views.Themes;

@@ -7,12 +7,9 @@ using System.Windows;
 using System.Diagnostics;
 using System.Windows.Media;
 using System.Drawing;
-using Ixvira.SmartRevit.Forms;
 using Ixvira.SmartRevit.Models;
 using Ixvira.SmartRevit.Controllers;
 using Ixvira.SmartRevit.Helpers;
-using Ixvira.SmartRevit.Construction_Check;
-using Ixvira.SmartRevit.Teklia;
 using Autodesk.Revit.Attributes;
 
 namespace Ixvira.SmartRevit.Views

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Net;
 using System.Windows.Forms;
+using MessageBox = System.Windows.Forms.MessageBox;
 using Ac.Dock.Api.Model.Apps;
 using Ac.Gui.Forms;
 using Ac.Mui;

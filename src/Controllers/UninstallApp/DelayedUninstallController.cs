@@ -3,7 +3,6 @@ using Ac.Dock.AppRemover.Controllers;
 using Ac.Dock.AppRemover.Model;
 using Ac.Dock.AppRemover.Utils;
 using Ac.Mui;
-using Ixvira.SmartRevit.Controllers.AppsController;
 using Ixvira.SmartRevit.Models;
 using Ixvira.SmartRevit.Utils;
 using System;
@@ -173,7 +172,7 @@ namespace Ixvira.SmartRevit.Controllers.UninstallApp
                 if (this.AppsToUninstall != null && this.AppsToUninstall.Count > 0)
                 {
                     //load registred apps
-                    this.installedApps = AppsController.AppsController.InstalledAppReader.GetInstalledApps();
+                    this.installedApps = AppsController.InstalledAppReader.GetInstalledApps();
 
                     foreach (string appGuid in this.AppsToUninstall)
                     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ac.Dock.Api.Model.App;
 using Ac.Dock.Api.Model.Apps;
 using Ixvira.SmartRevit.Models;
 using Ixvira.SmartRevit.Utils;

@@ -1,5 +1,4 @@
 using Ac.Dock.Api.Model.Apps;
-using Ixvira.SmartRevit.Licensing;
 using Ixvira.SmartRevit.Models.AppStore;
 using Ixvira.SmartRevit.Utils;
 using Sp.Agent;

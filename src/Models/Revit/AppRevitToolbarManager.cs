@@ -1,8 +1,6 @@
 using Ac.AppApi.Models.RevitRibon;
 using Ac.Dock.Api.Model.Apps;
-using Autodesk.Revit.UI;
 using Autodesk.Windows;
-using Ixvira.SmartRevit.ClientInfo;
 using Ixvira.SmartRevit.Controllers;
 using Ixvira.SmartRevit.Utils;
 using Ixvira.SmartRevit.Views.WPF;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Ixvira.SmartRevit.Models.Activation;
-using Ixvira.SmartRevit.Models.ClientInfo;
 using Ixvira.SmartRevit.Utils;
 using Sp.Agent;
 

@@ -2,7 +2,6 @@ using System.Windows;
 using Sp.Agent;
 using System.Windows.Controls;
 using Ixvira.SmartRevit.Models.Activation;
-using Ixvira.SmartRevit.Models.ClientInfo;
 using Ixvira.SmartRevit.Utils;
 
 namespace Ixvira.SmartRevit.Views.Activation

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Xml;
 using Ac.Dock.Api.Model.Apps;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 
 namespace Ixvira.SmartRevit.Views.WPF
 {

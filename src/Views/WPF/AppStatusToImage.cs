@@ -4,6 +4,7 @@ using System.Windows.Data;
 using Ac.Dock.Api.Model.Apps;
 using Ixvira.SmartRevit.Models;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 
 namespace Ixvira.SmartRevit.Views.WPF
 {
