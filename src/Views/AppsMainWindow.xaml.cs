@@ -8,18 +8,15 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using AcDockCore;
 using Autodesk.Revit.UI;
 using Ac.AppApi.Controllers.Interfaces;
 using Ac.AppApi.Models.Menu;
 using Ac.Dock.Api.Model.Apps;
 using Ixvira.SmartRevit.Controllers;
 using Ixvira.SmartRevit.Models;
-using Ixvira.SmartRevit.Models.ClientInfo;
 using Ixvira.SmartRevit.Utils;
 using Ixvira.SmartRevit.Views.Controls;
 using Ixvira.SmartRevit.Views.Themes;
-using Ac.Gui.Controls;
 using ZonaTools.XPlorerBar;
 using Microsoft.Windows.Controls;
 
@@ -378,7 +375,7 @@ namespace Ixvira.SmartRevit.Views
 
                 var oBorder = new System.Windows.Controls.Border();
                 oBorder.HorizontalAlignment = HorizontalAlignment.Stretch;
-                oBorder.Background = Resources.FindName("PrimaryColorBackgroundBrush") as SolidColorBrush;
+                oBorder.Background = TryFindResource("PrimaryColorBackgroundBrush") as SolidColorBrush;
                 oBorder.Padding = new Thickness(0, 3, 0, 0);
 
                 var oMenuHeaderForApp = new MenuHeader();
@@ -516,6 +513,11 @@ namespace Ixvira.SmartRevit.Views
 
         private void AppsPanel_PreviewMouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
         {
+            // A press on the item's own buttons (hide, Revit toolbar) is a click, not a drag: the
+            // drag below would take the mouse before the button gets it.
+            DependencyObject pressed = e.OriginalSource as DependencyObject;
+            if (pressed is ButtonBase || WPF.VisualTreeUtils.FindAncestor<ButtonBase>(pressed) != null)
+                return;
             if (sender is ListBoxItem)
             {
                 ListBoxItem draggedItem = sender as ListBoxItem;

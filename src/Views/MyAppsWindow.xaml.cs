@@ -5,20 +5,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using System.Windows.Threading;
 using Ixvira.SmartRevit.Models.AppStore;
 using Ixvira.SmartRevit.Utils;
 using Ixvira.SmartRevit.Views.Activation;
 using Ixvira.SmartRevit.Views.Themes;
 using Ixvira.SmartRevit.Views.WPF;
-using Ixvira.SmartRevit.Views.WPF.Converters;
 using Ixvira.SmartRevit.Views.WPF.Extensions;
-using Ac.Dock.Api.Logging;
-using Ac.Dock.Api.Model.Analytics;
 using Ac.Dock.Api.Model.Apps;
-using Ac.Dock.Api.Model.Users;
-using Ac.Dock.Api.Runtime.Extensions;
 using System.Windows.Media;
 using System.ComponentModel;
 using System.Windows.Controls.Primitives;
@@ -105,11 +99,11 @@ namespace Ixvira.SmartRevit.Views
 
                 // Sorting by the group key first keeps the groups in alphabetical order. The
                 // second key orders tools by name within each group.
-                this.purchuasedApps.SortDescriptions.Add( new SortDescription("ToolGroupForMyTools" , ListSortDirection.Ascending ));
+                this.purchuasedApps.SortDescriptions.Add( new SortDescription("ToolGroup" , ListSortDirection.Ascending ));
                 this.purchuasedApps.SortDescriptions.Add(new SortDescription("AppName", ListSortDirection.Ascending));
                 // The grouping key matches the first sort key, so each group's tools come out
                 // together.
-                this.purchuasedApps.GroupDescriptions.Add(new PropertyGroupDescription("ToolGroupForMyTools"));
+                this.purchuasedApps.GroupDescriptions.Add(new PropertyGroupDescription("ToolGroup"));
             }
             catch 
             {

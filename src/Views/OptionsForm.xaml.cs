@@ -56,6 +56,14 @@ namespace Ixvira.SmartRevit.Views
             _storeTabVisible = SettingsModel.StoreTabVisible;
 
             InitializeComponent();
+
+            // The check boxes, radio buttons and combo box bind to this window's properties, so Save
+            // writes what the user chose; the distributor panel edits the network licence server's
+            // address.
+            DataContext = this;
+            distributorConfigurationPanel.DataContext = new ConfigurationModel(DistributorConfigurationRepository.Load());
+            // The user-based choice is not bound (only its machine-based partner is).
+            radioButtonUserBased.IsChecked = !InstallAppsInProgramData;
         }
 
         #endregion

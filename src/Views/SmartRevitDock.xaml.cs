@@ -11,13 +11,10 @@ using System.Windows.Media;
 using System.Windows.Navigation;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Ixvira.SmartRevit.Forms;
 using Ixvira.SmartRevit.Helpers;
 using Ixvira.SmartRevit.Models;
 using Ixvira.SmartRevit.Models.Activation;
-using Ixvira.SmartRevit.Teklia;
 using Microsoft.Win32;
-using Ixvira.SmartRevit.Models.ClientInfo;
 using Ixvira.SmartRevit.Utils;
 using System.Windows.Interop;
 using BenjaminGale.Controls;
@@ -148,6 +145,21 @@ namespace Ixvira.SmartRevit.Views
 
             ModalContentMessageBoxUtils.modalPresenter = modalPresenter;
             ModalContentMessageBoxUtils.modalContentPresenter = modalContentPresenter;
+        }
+
+        /// <summary>
+        /// Opens the dock update window; the button is shown only while an update is available.
+        /// </summary>
+        private void btnDockUpdate_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                UpdateDialog updateDialog = new UpdateDialog();
+                updateDialog.ShowDialog();
+            }
+            catch
+            {
+            }
         }
 
         /// <summary>

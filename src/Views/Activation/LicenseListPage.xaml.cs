@@ -10,9 +10,13 @@ using System.Xml;
 using System.Windows.Documents;
 using System.Text;
 using Ixvira.SmartRevit.Utils;
+using Ixvira.SmartRevit.Models.Activation;
+using Sp.Agent;
+using System.Linq;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using MessageBox = Ac.Mui.MessageBox;
 using MessageBoxButton = Ac.Mui.MessageBoxButton;
 using MessageBoxResult = Ac.Mui.MessageBoxResult;
@@ -45,6 +49,15 @@ namespace Ixvira.SmartRevit.Views.Activation
         public LicenseListPage()
         {
             InitializeComponent();
+            // Every licence on this computer; the grid (and the grid built for the PDF export)
+            // takes its rows from this DataContext.
+            try
+            {
+                DataContext = LicenseRepository.RetrieveLicensesAll(SpAgent.Product).ToList();
+            }
+            catch
+            {
+            }
         }
         private void Window_Loaded_1(object sender, RoutedEventArgs e)
         {
