@@ -280,7 +280,7 @@ namespace Ixvira.SmartRevit.Controllers
             RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.GetRegistryHive());
             // Opened read-only and not created. When the path is absent, an empty list is
             // returned.
-            RegistryKey registryKeyRevitSmartApps = baseKey.OpenSubKey(Ac.Dock.AppRemover.Model.RegistyConstants.PathToKeys);
+            RegistryKey registryKeyRevitSmartApps = baseKey.OpenSubKey(Ac.Dock.AppRemover.Model.RegistyConstants.PathToKeys + "\\" + ApplicationControllers.CurrentRevitVersion);
 
             if (registryKeyRevitSmartApps != null)
             {
@@ -432,7 +432,7 @@ namespace Ixvira.SmartRevit.Controllers
             try
             {
                 RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.GetRegistryHive());
-                RegistryKey registryKeyRevitSmartApps = baseKey.OpenSubKey(Ac.Dock.AppRemover.Model.RegistyConstants.PathToKeys);
+                RegistryKey registryKeyRevitSmartApps = baseKey.OpenSubKey(Ac.Dock.AppRemover.Model.RegistyConstants.PathToKeys + "\\" + ApplicationControllers.CurrentRevitVersion);
 
                 if (registryKeyRevitSmartApps != null)
                 {
@@ -444,9 +444,9 @@ namespace Ixvira.SmartRevit.Controllers
                         {
                             try
                             {
-                                // Opened without the writable flag, while the writes below need
-                                // write access. Failures are logged per entry.
-                                RegistryKey registryKeyRevitSmartAppsSubVersion = registryKeyRevitSmartApps.OpenSubKey(innerKey);
+                                // Opened writable for the writes below. Failures are logged per
+                                // entry.
+                                RegistryKey registryKeyRevitSmartAppsSubVersion = registryKeyRevitSmartApps.OpenSubKey(innerKey, true);
 
                                 string appName = RegistryUtils.RetrieveRegisterValue(registryKeyRevitSmartAppsSubVersion, "AppName");
                                 if (!string.IsNullOrWhiteSpace(appName))

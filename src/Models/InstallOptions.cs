@@ -49,8 +49,8 @@ namespace Ixvira.SmartRevit.Models
             }
             catch (Exception ex)
             {
-                // Unlike the other log calls, this one does not check session for null.
-                session.Log(string.Format("ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{0}.\nStack trace:\n{1}",
+                if (session != null)
+                    session.Log(string.Format("ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{0}.\nStack trace:\n{1}",
                     ex.Message, ex.StackTrace));
             }
         }
@@ -97,6 +97,7 @@ namespace Ixvira.SmartRevit.Models
                     session.Log("TOOlS4BIM DOCK : Reading tools for additional installation");
                 InstallToolsFromList(session, directory);              
             }
+            SetVisibleInFavoritesAndRibbonMenu(session, directory);
         }
 
         private void SetVisibleInFavoritesAndRibbonMenu(Session session, string directory)
@@ -155,7 +156,8 @@ namespace Ixvira.SmartRevit.Models
                             string file = "";
                             try
                             {
-                                session.Log(string.Format("TOOlS4BIM DOCK : Reading File - {0}", toolToInstall.File));
+                                if (session != null)
+                                    session.Log(string.Format("TOOlS4BIM DOCK : Reading File - {0}", toolToInstall.File));
                                 // File is tried first as given, whether absolute or relative to
                                 // the current directory. Only when that fails is it resolved
                                 // against the config directory. For example, with config at
@@ -165,7 +167,8 @@ namespace Ixvira.SmartRevit.Models
                                     file = Path.Combine(configDirectory, toolToInstall.File);
                                     if (System.IO.File.Exists(file))
                                     {
-                                        session.Log(string.Format("TOOlS4BIM DOCK : Adding File - {0} for install", file));
+                                        if (session != null)
+                                            session.Log(string.Format("TOOlS4BIM DOCK : Adding File - {0} for install", file));
                                         // FinalLocation is not serialized. It records the resolved
                                         // path that the installer actually uses.
                                         toolToInstall.FinalLocation = file;
@@ -174,14 +177,16 @@ namespace Ixvira.SmartRevit.Models
                                 }
                                 else if (System.IO.File.Exists(toolToInstall.File))
                                 {
-                                    session.Log(string.Format("TOOlS4BIM DOCK : Adding File - {0} for install", toolToInstall.File));
+                                    if (session != null)
+                                        session.Log(string.Format("TOOlS4BIM DOCK : Adding File - {0} for install", toolToInstall.File));
                                     toolToInstall.FinalLocation = toolToInstall.File;
                                     appsListForInstall.Add(toolToInstall);
                                 }
                             }
                             catch (Exception ex)
                             {
-                                session.Log(string.Format("ERROR TOOlS4BIM DOCK : Additional app read error message:\n{0}.\nStack trace:\n{1}",
+                                if (session != null)
+                                    session.Log(string.Format("ERROR TOOlS4BIM DOCK : Additional app read error message:\n{0}.\nStack trace:\n{1}",
                                     ex.Message, ex.StackTrace));
                             }
                         }
@@ -193,7 +198,8 @@ namespace Ixvira.SmartRevit.Models
                 }
                 catch (Exception ex)
                 {
-                    session.Log(string.Format("ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{0}.\nStack trace:\n{1}",
+                    if (session != null)
+                        session.Log(string.Format("ERROR TOOlS4BIM DOCK : Installing additional apps error message:\n{0}.\nStack trace:\n{1}",
                         ex.Message, ex.StackTrace));
                 }
             }

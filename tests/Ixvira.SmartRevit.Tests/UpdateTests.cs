@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using Ac.Dock.Api.Model.Apps;
+using Ixvira.SmartRevit.Controllers;
+using Ixvira.SmartRevit.Controllers.UpdateApp;
+using Ixvira.SmartRevit.Models;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Ixvira.SmartRevit.Tests
+{
+    public class UpdateTests
+    {
+        /// <summary>
+        /// The tool is installed at version 1.0.0 and the store offers 2.0.0.
+        /// </summary>
+        private static string InstallOlderVersion(string name)
+        {
+            Session.EnsureStarted();
+            string guid = Session.NewGuid();
+            AppDescription v1 = Session.StoreEntry(name, guid, "1.0.0");
+            new MsiAppInstaller(new Uri(v1.InstallerUrl).LocalPath).InstallApp(v1, new ReadAppFromDtxController(), new RegisterAppToRegistryController());
+            Session.WriteCatalogue(Session.StoreEntry(name, guid, "2.0.0"));
+            ApplicationControllers.ReloadMyAppsFull();
+            return guid;
+        }
+
+        private static string InstalledVersion(string guid)
+        {
+            return (string)Registry.CurrentUser.OpenSubKey(Session.ToolRegistryKey(guid)).GetValue("Version");
+        }
+
+        [Fact]
+        public void ANewerStoreVersionIsInstalledByTheUpdateClickAndOlderVersionsAreClearedAtTheNextStart()
+        {
+            string guid = InstallOlderVersion("Updated Tool");
+            AppDescription app = ApplicationControllers.MyApps.FindApp(guid);
+            Assert.Equal(AppStoreStatus.Update, app.AppInstallStatus);
+            Assert.True(ApplicationControllers.MyApps.AppUpdateCount > 0);
+
+            ApplicationControllers.AppClicked(app);
+
+            Session.WaitFor(() => InstalledVersion(guid) == "2.0.0");
+            Session.WaitFor(() => DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.IsAppMarkedForUpdate(guid));
+            Assert.True(ApplicationControllers.IsAppInRestartState(guid));
+
+            // Windows Installer would name a version folder; here the test puts them in place.
+            string toolFolder = Path.Combine(Session.ToolsFolder, "Updated Tool");
+            Directory.CreateDirectory(Path.Combine(toolFolder, "1.0.0"));
+            Directory.CreateDirectory(Path.Combine(toolFolder, "2.0.0"));
+            DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.ClearOlderAppVersions();
+
+            Assert.False(Directory.Exists(Path.Combine(toolFolder, "1.0.0")));
+            Assert.True(Directory.Exists(Path.Combine(toolFolder, "2.0.0")));
+            Assert.False(DelayedClearOlderAppVersionsController.Load().IsAppMarkedForUpdate(guid));
+        }
+
+        [Fact]
+        public void AutomaticUpdatesInstallEveryNewerVersion()
+        {
+            SettingsModel.UpdateActionSetting = UpdateAction.Auto;
+            try
+            {
+                string guid = InstallOlderVersion("Auto Updated Tool");
+
+                ApplicationControllers.AutoUpdateAllAps();
+
+                Assert.Equal("2.0.0", InstalledVersion(guid));
+                Assert.True(DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.IsAppMarkedForUpdate(guid));
+            }
+            finally
+            {
+                SettingsModel.UpdateActionSetting = UpdateAction.Notify;
+            }
+        }
+
+        [Fact]
+        public void NoUpdateIsOfferedWhenUpdatesAreNotNotified()
+        {
+            SettingsModel.UpdateActionSetting = UpdateAction.Allow;
+            try
+            {
+                string guid = InstallOlderVersion("Not Notified Tool");
+
+                Assert.Equal(AppStoreStatus.Installed, ApplicationControllers.MyApps.FindApp(guid).AppInstallStatus);
+            }
+            finally
+            {
+                SettingsModel.UpdateActionSetting = UpdateAction.Notify;
+            }
+        }
+    }
+}
