@@ -104,11 +104,8 @@ namespace RevitHost
                     IList<Autodesk.Revit.UI.RibbonItem> items = panel.GetItems();
                     if (items.Count == 0)
                     {
-                        // The add-in swallows the exception, so only the empty panel shows here.
-                        Console.WriteLine("    no buttons were made. Under Mono, Ribbon.CreateButton converts the first");
-                        Console.WriteLine("    button's icon through WPF interop (System.Windows.Interop.Imaging) before it");
-                        Console.WriteLine("    adds the button; that throws, and the add-in's own catch in");
-                        Console.WriteLine("    Ribbon.CreateRibbon skips all three buttons.");
+                        // The add-in catches what failed, so only the empty panel shows here.
+                        Console.WriteLine("    no buttons (their icons need WPF, which does not run here)");
                     }
                     foreach (Autodesk.Revit.UI.RibbonItem item in items)
                     {
@@ -130,9 +127,7 @@ namespace RevitHost
         {
             if (!DockablePane.PaneIsRegistered(AddInPaneId))
             {
-                Console.WriteLine("Dockable pane: the add-in registered none. Under Mono its dock page");
-                Console.WriteLine("(SmartRevitDock, a WPF page) cannot be loaded, and the add-in's own catch in");
-                Console.WriteLine("Start.OnStartup takes it.");
+                Console.WriteLine("Dockable pane: none registered (the dock page is WPF, which does not run here)");
                 return;
             }
             DockablePane pane = application.GetDockablePane(AddInPaneId);
