@@ -6,8 +6,7 @@ namespace Autodesk.Revit.UI
 {
     public enum Result
     {
-        Failed = -1,
-        Succeeded = 0
+        Succeeded
     }
 
     public interface IExternalApplication
