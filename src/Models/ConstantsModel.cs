@@ -5,9 +5,9 @@ namespace Ixvira.SmartRevit.Models
 {
     /// <summary>
     /// Static fields initialize in the order they are written. icDefaultUserConfig needs
-    /// icInstallFolder, and icUserConfig needs icManufacturerName, icProgramName and
-    /// icRevitVersion. If these are moved below their users, the values they provide are still null
-    /// when read.
+    /// icInstallFolder. If these are moved below their users, the values they provide are still null
+    /// when read. RevitVersion and UserConfig are read when asked, so they follow the version
+    /// that Start sets after this class may already have been initialised.
     /// </summary>
     internal static class ConstantsModel
     {
@@ -26,10 +26,9 @@ namespace Ixvira.SmartRevit.Models
         }
 
         //Revit version of this installation
-        private static string icRevitVersion = ApplicationControllers.CurrentRevitVersion;
         internal static string RevitVersion
         {
-            get { return icRevitVersion; }
+            get { return ApplicationControllers.CurrentRevitVersion; }
         }
 
         //Path information
@@ -55,11 +54,10 @@ namespace Ixvira.SmartRevit.Models
         /// Each user and each Revit version gets its own file, under
         /// ApplicationData\manufacturer\program\version\UserConfig.xml.
         /// </summary>
-        private static Uri icUserConfig = new Uri(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + ManufacturerName + "\\" +
-        icProgramName + "\\" + icRevitVersion + "\\UserConfig.xml");
         internal static Uri UserConfig
         {
-            get { return icUserConfig; }
+            get { return new Uri(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\" + ManufacturerName + "\\" +
+        icProgramName + "\\" + RevitVersion + "\\UserConfig.xml"); }
         }
 
         //Use this Guid for extensions

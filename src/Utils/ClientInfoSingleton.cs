@@ -176,8 +176,7 @@ namespace Ixvira.SmartRevit.Utils
         }
 
         /// <summary>
-        /// %APPDATA%\Ixvira\SmartRevit\ClientInfo.xml. The names are written out here rather than
-        /// taken from ConstantsModel, whose static initialisation reaches ApplicationControllers.
+        /// %APPDATA%\Ixvira\SmartRevit\ClientInfo.xml.
         /// </summary>
         private static string GetFilePath()
         {

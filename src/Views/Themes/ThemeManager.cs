@@ -100,8 +100,7 @@ namespace Ixvira.SmartRevit.Views.Themes
         }
 
         /// <summary>
-        /// ConstantsModel.UserConfig; null while ConstantsModel cannot give it (see
-        /// GetDefaultConfigPath).
+        /// ConstantsModel.UserConfig; null when ConstantsModel cannot give it.
         /// </summary>
         private static string GetUserConfigPath()
         {
@@ -117,9 +116,7 @@ namespace Ixvira.SmartRevit.Views.Themes
         }
 
         /// <summary>
-        /// ConstantsModel.DefaultUserConfig. ConstantsModel's static initialisation reads
-        /// ApplicationControllers, whose NewsModel reads this class, so during that first
-        /// initialisation (or if it failed) ConstantsModel has no path; the same file is then
+        /// ConstantsModel.DefaultUserConfig; when ConstantsModel cannot give it, the same file is
         /// taken from beside this assembly.
         /// </summary>
         private static string GetDefaultConfigPath()
