@@ -34,7 +34,8 @@ namespace Ixvira.SmartRevit.Models
 
         /// <summary>
         /// Changing this raises a notification for this property and also one with an empty name,
-        /// so bindings refresh every property.
+        /// so bindings refresh every property. It is the registry value RevitToolbarIsVisible, which
+        /// RegisterApp writes from IsVisibleInRevitRibbon, so that property follows it.
         /// </summary>
         public bool IsCreateRevitToolbar
         {
@@ -46,6 +47,7 @@ namespace Ixvira.SmartRevit.Models
             set
             {
                 isCreateRevitToolbar = value;
+                IsVisibleInRevitRibbon = value;
                 OnPropertyChanged("IsCreateRevitToolbar");
                 OnPropertyChanged("");
             }

@@ -4,6 +4,7 @@ using Ac.Dock.Api.Model.Apps;
 using Ixvira.SmartRevit.Controllers;
 using Ixvira.SmartRevit.Controllers.UpdateApp;
 using Ixvira.SmartRevit.Models;
+using Ixvira.SmartRevit.Models.Revit;
 using Microsoft.Win32;
 using Xunit;
 
@@ -37,10 +38,12 @@ namespace Ixvira.SmartRevit.Tests
             AppDescription app = ApplicationControllers.MyApps.FindApp(guid);
             Assert.Equal(AppStoreStatus.Update, app.AppInstallStatus);
             Assert.True(ApplicationControllers.MyApps.AppUpdateCount > 0);
+            AppRevitToolbarManager.CreateRevitToolbar.Execute(InstalledAppsModel.FindApp(guid));
 
             ApplicationControllers.AppClicked(app);
 
             Session.WaitFor(() => InstalledVersion(guid) == "2.0.0");
+            Assert.Equal("True", Registry.CurrentUser.OpenSubKey(Session.ToolRegistryKey(guid)).GetValue("RevitToolbarIsVisible"));
             Session.WaitFor(() => DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.IsAppMarkedForUpdate(guid));
             Assert.True(ApplicationControllers.IsAppInRestartState(guid));
 
