@@ -1,8 +1,8 @@
-// Stand-in for the ZonaTools XPlorerBar WPF controls: the bar, its sections and items, and the theme
-// switch the add-in calls. Each derives from the nearest WPF control, which supplies the rest.
+// Stand-in for the ZonaTools XPlorerBar WPF controls: the bar, its sections and items (buttons that
+// show their text), and the theme switch the add-in calls. Each derives from the nearest WPF
+// control, which supplies the rest.
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 
 namespace ZonaTools.XPlorerBar
 {
@@ -19,11 +19,15 @@ namespace ZonaTools.XPlorerBar
     }
 
     /// <summary>
-    /// The Click event comes from ButtonBase.
+    /// A button that shows ItemText; Click, raised with the item as its source, comes from Button.
     /// </summary>
-    public class XPlorerItem : ButtonBase
+    public class XPlorerItem : Button
     {
-        public string ItemText { get; set; }
+        public string ItemText
+        {
+            get { return Content as string; }
+            set { Content = value; }
+        }
     }
 
     public static class ThemeManager
