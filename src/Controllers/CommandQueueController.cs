@@ -31,6 +31,10 @@ namespace Ixvira.SmartRevit.Controllers
                 }
                 catch { }
             }
+            // A tool command turns the dock's selection retrieval off while it runs (see
+            // AppsMainWindow.XPlorerItem_Click); once the queue is done, the dock takes Revit's
+            // selection again.
+            DockController.AllowSelectionRetrieve();
         }
     }
 }

@@ -57,6 +57,17 @@ namespace Ixvira.SmartRevit.Controllers
         }
 
         /// <summary>
+        /// Lets the dock take Revit's selection again when the pointer enters it.
+        /// </summary>
+        internal static void AllowSelectionRetrieve()
+        {
+            if (SmartRevitDock != null)
+            {
+                SmartRevitDock.AllowSelectionRetrieve = true;
+            }
+        }
+
+        /// <summary>
         /// Gives Revit back the selection the dock remembered.
         /// </summary>
         internal static void SetSelection(ICollection<ElementId> elementIds)

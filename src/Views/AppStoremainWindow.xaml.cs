@@ -1,7 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Ac.Dock.Api.Model.Apps;
 using Ixvira.SmartRevit.Models.AppStore;
+using Ixvira.SmartRevit.Views.WPF;
 using Ixvira.SmartRevit.Views.Themes;
 
 namespace Ixvira.SmartRevit.Views
@@ -52,19 +54,30 @@ namespace Ixvira.SmartRevit.Views
 
         /// <summary>
         /// Subscribed while shown only (the dock raises Loaded and Unloaded each time the pane is
-        /// shown and hidden), so the static event does not keep a discarded page alive.
+        /// shown and hidden), so the static events do not keep a discarded page alive.
         /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             ThemeManager.ApplyCurrentTheme(this);
             ApplicationControllers.AppsReloaded -= RefreshBindings;
             ApplicationControllers.AppsReloaded += RefreshBindings;
+            ApplicationControllers.ActivateAppClick += ActivateAppClick;
             BindData();
         }
 
         private void Page_Unloaded(object sender, RoutedEventArgs e)
         {
             ApplicationControllers.AppsReloaded -= RefreshBindings;
+            ApplicationControllers.ActivateAppClick -= ActivateAppClick;
+        }
+
+        /// <summary>
+        /// The status button of an installed tool that is not activated raises ActivateAppClick;
+        /// here it leads to the key box in the My Tools tab, as the Activate button does.
+        /// </summary>
+        private void ActivateAppClick(AppDescription app)
+        {
+            AppCommands.OpenActivateApplicationInMyToolsTab(app);
         }
     }
 }

@@ -513,11 +513,6 @@ namespace Ixvira.SmartRevit.Views
 
         private void AppsPanel_PreviewMouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
         {
-            // A press on the item's own buttons (hide, Revit toolbar) is a click, not a drag: the
-            // drag below would take the mouse before the button gets it.
-            DependencyObject pressed = e.OriginalSource as DependencyObject;
-            if (pressed is ButtonBase || WPF.VisualTreeUtils.FindAncestor<ButtonBase>(pressed) != null)
-                return;
             if (sender is ListBoxItem)
             {
                 ListBoxItem draggedItem = sender as ListBoxItem;

@@ -188,10 +188,15 @@ namespace Ixvira.SmartRevit.Views
         #endregion
 
         /// <summary>
-        /// Closing the window by any path reloads the app list, so saved options take effect.
+        /// Closing the window by any path reloads the app list, so saved options take effect;
+        /// assigning BtnStoreVisible makes the dock's Store button read its setting again.
         /// </summary>
         private void OptionForm_Closed(object sender, EventArgs e)
         {
+            if (DockController.SmartRevitDock != null)
+            {
+                DockController.SmartRevitDock.BtnStoreVisible = SettingsModel.StoreTabVisible;
+            }
             ApplicationControllers.ReloadMyAppsFull();
         }
 

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Ixvira.SmartRevit.Views.Activation
@@ -13,6 +14,18 @@ namespace Ixvira.SmartRevit.Views.Activation
         public LicenseListGrid()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A generated text column would show the Features list's type name; it gets the
+        /// FeaturesCellTemplate column instead.
+        /// </summary>
+        private void licensesGrid_AutoGeneratingColumn(object sender, DataGridAutoGeneratingColumnEventArgs e)
+        {
+            if (e.PropertyName == "Features")
+            {
+                e.Column = new DataGridTemplateColumn { Header = e.Column.Header, CellTemplate = (DataTemplate)Resources["FeaturesCellTemplate"] };
+            }
         }
     }
 }
