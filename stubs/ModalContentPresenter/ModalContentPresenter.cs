@@ -41,21 +41,14 @@ namespace BenjaminGale.Controls
             set { modalContent = Replace(modalContent, value, modalContentHost); }
         }
 
-        /// <summary>
-        /// True while the modal content is shown.
-        /// </summary>
-        public bool IsModal { get; private set; }
-
         public void ShowModalContent()
         {
-            IsModal = true;
             contentHost.IsEnabled = false;
             modalLayer.Visibility = Visibility.Visible;
         }
 
         public void HideModalContent()
         {
-            IsModal = false;
             modalLayer.Visibility = Visibility.Collapsed;
             contentHost.IsEnabled = true;
         }

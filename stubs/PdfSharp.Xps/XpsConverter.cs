@@ -1,12 +1,12 @@
 // Stand-in for PdfSharp.Xps's XpsConverter (the XPS-to-PDF add-on of PDFsharp 1.x): a small converter
 // that reads the XPS package itself and writes the PDF with PdfSharpCore 1.3.67. Each FixedPage becomes
 // a PDF page of the same size holding the UnicodeString of its Glyphs elements at their origins and
-// sizes, with the RenderTransform matrices of enclosing Canvas elements and of the Glyphs applied.
+// sizes, with the RenderTransform attributes of enclosing Canvas elements and of the Glyphs applied.
 // Left out: lines, paths and shapes, images, brushes and colours (text is black), clips, opacity,
 // transforms kept in resource dictionaries ("{StaticResource ...}"),
 // the documents' own (embedded) fonts and their glyph indices and advances, bold/italic simulations,
-// sideways or right-to-left text, and links. All text uses one common font: Arial, or DejaVu Sans
-// where Arial is not installed (Linux).
+// sideways or right-to-left text, and links. All text uses one common font, Arial (where it is not
+// installed, PdfSharpCore's font resolver takes an installed one).
 using PdfSharpCore.Drawing;
 using PdfSharpCore.Pdf;
 using System;
@@ -52,7 +52,6 @@ namespace PdfSharp.Xps
                 }
 
                 string docPath = Resolve(seqPath, (string)docRefs[docIndex].Attribute("Source"));
-                string fontName = XFontExists("Arial") ? "Arial" : "DejaVu Sans";
                 foreach (XElement pageContent in LoadPart(zip, docPath).Root.Elements(Xps + "PageContent"))
                 {
                     XElement fixedPage = LoadPart(zip, Resolve(docPath, (string)pageContent.Attribute("Source"))).Root;
@@ -63,7 +62,7 @@ namespace PdfSharp.Xps
                     using (XGraphics gfx = XGraphics.FromPdfPage(page))
                     {
                         gfx.ScaleTransform(0.75);
-                        DrawChildren(gfx, fixedPage, fontName);
+                        DrawChildren(gfx, fixedPage);
                     }
                 }
 
@@ -79,7 +78,7 @@ namespace PdfSharp.Xps
         /// <summary>
         /// Draws the Glyphs among the children of <paramref name="parent"/>, going down into Canvas elements.
         /// </summary>
-        private static void DrawChildren(XGraphics gfx, XElement parent, string fontName)
+        private static void DrawChildren(XGraphics gfx, XElement parent)
         {
             foreach (XElement e in parent.Elements())
             {
@@ -99,13 +98,13 @@ namespace PdfSharp.Xps
                     double size = Number(e, "FontRenderingEmSize");
                     if (text.Length > 0 && size > 0)
                     {
-                        XFont font = new XFont(fontName, size);
+                        XFont font = new XFont("Arial", size);
                         gfx.DrawString(text, font, XBrushes.Black, Number(e, "OriginX"), Number(e, "OriginY"), XStringFormats.BaseLineLeft);
                     }
                 }
                 else
                 {
-                    DrawChildren(gfx, e, fontName);
+                    DrawChildren(gfx, e);
                 }
 
                 gfx.Restore(state);
@@ -113,14 +112,12 @@ namespace PdfSharp.Xps
         }
 
         /// <summary>
-        /// Gets the RenderTransform of a Canvas or Glyphs element, given as an attribute or as a
-        /// MatrixTransform property element; the identity when there is none or it cannot be read.
+        /// Gets the RenderTransform attribute of a Canvas or Glyphs element; the identity when there is
+        /// none or it cannot be read.
         /// </summary>
         private static XMatrix Transform(XElement e)
         {
-            string text = (string)e.Attribute("RenderTransform")
-                ?? (string)e.Element(Xps + (e.Name.LocalName + ".RenderTransform"))?.Element(Xps + "MatrixTransform")?.Attribute("Matrix");
-            double[] m = (text ?? "").Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)
+            double[] m = ((string)e.Attribute("RenderTransform") ?? "").Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(s => double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : double.NaN)
                 .ToArray();
             return m.Length == 6 && !m.Any(double.IsNaN) ? new XMatrix(m[0], m[1], m[2], m[3], m[4], m[5]) : XMatrix.Identity;
@@ -159,21 +156,6 @@ namespace PdfSharp.Xps
             using (Stream stream = entry.Open())
             {
                 return XDocument.Load(stream);
-            }
-        }
-
-        /// <summary>
-        /// Tells whether the font resolver finds the font family <paramref name="name"/>.
-        /// </summary>
-        private static bool XFontExists(string name)
-        {
-            try
-            {
-                return new XFont(name, 10).FontFamily.Name.Equals(name, StringComparison.OrdinalIgnoreCase);
-            }
-            catch (Exception)
-            {
-                return false;
             }
         }
     }
