@@ -178,7 +178,9 @@ namespace Ixvira.SmartRevit.Controllers
 
         /// <summary>
         /// Tries the user hive first, then the machine hive; returns true as soon as one write
-        /// succeeds, false when both fail. The session may be null and is used only for logging.
+        /// takes effect, false when both fail. The machine value overrides the user value on read,
+        /// so a differing machine value is written too. The session may be null and is used only
+        /// for logging.
         /// </summary>
         internal static bool SetInstallAppsInProgramData(bool value, Session session)
         {
@@ -197,7 +199,8 @@ namespace Ixvira.SmartRevit.Controllers
 					if (LocalKey != null)
 					{
 						OptionsController.CreateUpdateValueKey(LocalKey, "InstallAppsInProgramData", value.ToString());
-						return true;
+						if (OptionsController.RetrieveBoolValue(OptionsController.GetDockSettingsKey(writable: false, registryHive: RegistryHive.LocalMachine), "InstallAppsInProgramData", value) == value)
+							return true;
 					}
 					else
 					{
@@ -217,7 +220,8 @@ namespace Ixvira.SmartRevit.Controllers
 				//and installation must be - Run As Administrator
 				try
 				{
-					// Reached only when the user key could not be opened or the write threw.
+					// Reached when the user key could not be opened, the write threw or the machine
+					// holds another value.
 					LocalKey = OptionsController.GetDockSettingsKey(writable: true, registryHive: RegistryHive.LocalMachine);
 
 					if (LocalKey != null)

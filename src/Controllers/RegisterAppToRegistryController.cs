@@ -46,8 +46,8 @@ namespace Ixvira.SmartRevit.Controllers
 
         /// <summary>
         /// Registry values are written before the install info, so the info file only lists keys
-        /// after they exist. Any failure is logged only when an installer session is attached;
-        /// otherwise it is silent.
+        /// after they exist. Any failure is logged when an installer session is attached;
+        /// otherwise it is passed on to the caller.
         /// </summary>
         public void RegisterApp(SmartRevitAppBase app)
         {
@@ -60,6 +60,8 @@ namespace Ixvira.SmartRevit.Controllers
             {
                 if (session != null)
                     session.Log($"ERROR TOOlS4BIM DOCK : App install error message:\n{ex.Message}.\nStack trace:\n{ex.StackTrace}");
+                else
+                    throw;
             }
         }
 
@@ -92,8 +94,8 @@ namespace Ixvira.SmartRevit.Controllers
             // Create registry values for installed apps
             string generatedKeyPath = "";
 
-            // The hive comes from settings, but SetAppVisibility and the toolbar methods always
-            // open CurrentUser. Values written under another hive are not updated by them.
+            // The hive comes from settings, and SetAppVisibility and the toolbar methods open the
+            // same hive.
             RegistryKey baseKey = RegistryUtils.GetBaseRegisterKey(SettingsModel.GetRegistryHive());
 
             // Create substree if not exists: [Software]
@@ -152,6 +154,8 @@ namespace Ixvira.SmartRevit.Controllers
                 RegistryUtils.CreateUpdateValueKey(registryKeyApp, "Description", app.Description);
             }
             RegistryUtils.CreateUpdateValueKey(registryKeyApp, "ToolGroup", app.ToolGroup.ToString());
+            foreach (RegistryKey key in new[] { registryKeyApp, registryKeyApplicationVersion, registryKeyApps, registryKeyLauncherName, registryKeyOwner, registryKeySoftware })
+                key.Close();
         }
 
         /// <summary>
@@ -215,7 +219,7 @@ namespace Ixvira.SmartRevit.Controllers
 
 		private static RegistryKey GetAppRegistryKey(SmartRevitAppBase app)
 		{
-			return Ac.Dock.AppRemover.Utils.RegistryUtils.GetAppRegistryKey(RegistryHive.CurrentUser, app.RevitVersion, app.AppGUID.ToString(), true);
+			return Ac.Dock.AppRemover.Utils.RegistryUtils.GetAppRegistryKey(SettingsModel.GetRegistryHive(), app.RevitVersion, app.AppGUID.ToString(), true);
 		}
 
 		/// <summary>
@@ -359,10 +363,12 @@ namespace Ixvira.SmartRevit.Controllers
                                 readAppCtr.ReadApp(app, Path.Combine(app.AppConfigLocation, app.AssemblyName));
                                 list.Add(app);
                             }
+                            registryKeyRevitSmartAppsSubVersion?.Close();
                         }
                         catch { }
                     }
                 }
+                registryKeyRevitSmartApps.Close();
             }
 
             return list;

@@ -59,6 +59,11 @@ namespace Ixvira.SmartRevit.Tests
 
                 Assert.True(SettingsModel.InstallAppsInProgramData);
                 Assert.Equal(RegistryHive.LocalMachine, SettingsModel.GetRegistryHive());
+
+                // A later change is written where it takes effect over the machine's value.
+                Assert.True(OptionsController.SetInstallAppsInProgramData(false, null));
+                OptionsController.RetrieveOptionsFromRegister();
+                Assert.False(SettingsModel.InstallAppsInProgramData);
             }
             finally
             {
