@@ -101,6 +101,7 @@ namespace Ixvira.SmartRevit.Controllers
                 // The manifest scan must run only after extraction has finished, otherwise the
                 // folder may still be empty or incomplete.
                 externalProcess.WaitForExit();
+                externalProcess.Dispose();
                 string[] addinFiles = Directory.GetFiles(folder, "*.addin", SearchOption.AllDirectories);
                 if (addinFiles != null && addinFiles.Count() > 0)
                 {
@@ -108,12 +109,13 @@ namespace Ixvira.SmartRevit.Controllers
                     {
                         try
                         {
-                            XmlReader reader = XmlReader.Create(addinFile);
+                            string menu;
                             // Only the file name after the last backslash of the Assembly value is
                             // kept. It is then searched for anywhere below the manifest folder, so
                             // the relative path in the manifest does not have to match the
                             // extracted layout.
-                            var menu = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last().ToString();
+                            using (XmlReader reader = XmlReader.Create(addinFile))
+                                menu = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last().ToString();
                             string folderAddin = Path.GetDirectoryName(addinFile);
                             var files = Directory.GetFiles(folderAddin, menu, SearchOption.AllDirectories);
                             if (files != null && files.Length > 0)
@@ -249,7 +251,7 @@ namespace Ixvira.SmartRevit.Controllers
                     string appName = app.AppName;
                     if (string.IsNullOrWhiteSpace(appName))
                     {
-                        appName = GetAppName(fullPathToMSI);
+                        appName = GetAppName(app.InstallTempFilePath);
                     }
                     string installVersionNumber = GetProductVersion(app.InstallTempFilePath);
 
@@ -273,6 +275,7 @@ namespace Ixvira.SmartRevit.Controllers
                 externalProcess.Start();
                 // Extraction of every package finishes before any manifest is read.
                 externalProcess.WaitForExit();
+                externalProcess.Dispose();
                 if (CollectionUtils.IsNullOrEmptyIList(apps) == false)
                 {
                     foreach (AppDescription app in apps)
@@ -282,7 +285,7 @@ namespace Ixvira.SmartRevit.Controllers
                             string appName = app.AppName;
                             if (string.IsNullOrWhiteSpace(appName))
                             {
-                                appName = GetAppName(fullPathToMSI);
+                                appName = GetAppName(app.InstallTempFilePath);
                             }
                             string[] addinFiles = Directory.GetFiles(app.InstallPathFinal, "*.addin", SearchOption.AllDirectories);
                             if (addinFiles != null && addinFiles.Count() > 0)
@@ -293,21 +296,22 @@ namespace Ixvira.SmartRevit.Controllers
                                     {
 
 
-                                        XmlReader reader = XmlReader.Create(addinFile);
-                                        string dllPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
+                                        string dllPath;
+                                        using (XmlReader reader = XmlReader.Create(addinFile))
+                                            dllPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
                                         string folderAddin = Path.GetDirectoryName(addinFile);
                                         var files = Directory.GetFiles(folderAddin, dllPath, SearchOption.AllDirectories);
                                         if (files != null && files.Length > 0)
                                         {
-                                            // The first two characters of the manifest's Assembly
-                                            // value are dropped before combining it with the
-                                            // manifest folder. For example, ".\Tool.dll" becomes
-                                            // "Tool.dll". A value shorter than two characters
-                                            // throws here and lands in the catch below.
-                                            dllPath = dllPath.Substring(2, dllPath.Length - 2);
+                                            // A leading ".\" of the manifest's Assembly value is
+                                            // dropped before combining it with the manifest
+                                            // folder. For example, ".\Tool.dll" becomes "Tool.dll";
+                                            // a plain "Tool.dll" stays as it is.
+                                            dllPath = dllPath.StartsWith(".\\") ? dllPath.Substring(2, dllPath.Length - 2) : dllPath;
                                             string fullPathToDll = Path.Combine(folderAddin, dllPath);
                                             SmartRevitAppBase dllApp = appReaderController.ReadApp(app, fullPathToDll);
-                                            appRegisterController.RegisterApp(dllApp);
+                                            if (dllApp != null)
+                                                appRegisterController.RegisterApp(dllApp);
                                         }
                                         else
                                         {
@@ -354,7 +358,7 @@ namespace Ixvira.SmartRevit.Controllers
                     string appName = app.AppName;
                     if (string.IsNullOrWhiteSpace(appName))
                     {
-                        appName = GetAppName(fullPathToMSI);
+                        appName = GetAppName(app.InstallTempFilePath);
                     }
                     string versionNumber = GetProductVersion(app.InstallTempFilePath);
                     string folder = GetInstallFolder(appName, versionNumber);
@@ -373,6 +377,7 @@ namespace Ixvira.SmartRevit.Controllers
                 externalProcess.StartInfo.Verb = "runas";
                 externalProcess.Start();
                 externalProcess.WaitForExit();
+                externalProcess.Dispose();
                 if (CollectionUtils.IsNullOrEmptyIList(apps) == false)
                 {
                     foreach (AppDescription app in apps)
@@ -382,7 +387,7 @@ namespace Ixvira.SmartRevit.Controllers
                             string appName = app.AppName;
                             if (string.IsNullOrWhiteSpace(appName))
                             {
-                                appName = GetAppName(fullPathToMSI);
+                                appName = GetAppName(app.InstallTempFilePath);
                             }
 
                             // The progress window is touched only while it is shown. Each call
@@ -399,20 +404,24 @@ namespace Ixvira.SmartRevit.Controllers
                                 {
                                     foreach (string addinFile in addinFiles)
                                     {
-                                        XmlReader reader = XmlReader.Create(addinFile);
-                                        string dllPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
+                                        string dllPath;
+                                        using (XmlReader reader = XmlReader.Create(addinFile))
+                                            dllPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
                                         string folderAddin = Path.GetDirectoryName(addinFile);
                                         var files = Directory.GetFiles(folderAddin, dllPath, SearchOption.AllDirectories);
                                         if (files != null && files.Length > 0)
                                         {
-                                            // Same two-character strip as in InstallApps:
+                                            // Same ".\" strip as in InstallApps:
                                             // ".\Tool.dll" becomes "Tool.dll", which is joined to
                                             // the folder that holds the .addin file.
-                                            dllPath = dllPath.Substring(2, dllPath.Length - 2);
+                                            dllPath = dllPath.StartsWith(".\\") ? dllPath.Substring(2, dllPath.Length - 2) : dllPath;
                                             string fullPathToDll = Path.Combine(folderAddin, dllPath);
                                             SmartRevitAppBase dllApp = appReaderController.ReadApp(app, fullPathToDll);
-                                            appRegisterController.RegisterApp(dllApp);
-                                            installedApps.Add(dllApp);
+                                            if (dllApp != null)
+                                            {
+                                                appRegisterController.RegisterApp(dllApp);
+                                                installedApps.Add(dllApp);
+                                            }
                                         }
                                         else
                                         {
@@ -522,12 +531,14 @@ namespace Ixvira.SmartRevit.Controllers
                     // The property name is placed inside the SQL text. Only the fixed names
                     // "ProductName" and "ProductVersion" are passed from this class.
                     var query = string.Format("SELECT Value FROM Property WHERE Property='{0}'", propertyName);
-                    var view = db.OpenView(query);
-                    view.Execute();
-                    var record = view.Fetch();
-                    if (record != null)
+                    using (var view = db.OpenView(query))
                     {
-                        value = record.GetString(1);
+                        view.Execute();
+                        var record = view.Fetch();
+                        if (record != null)
+                        {
+                            value = record.GetString(1);
+                        }
                     }
                 }
             }
@@ -674,6 +685,7 @@ namespace Ixvira.SmartRevit.Controllers
                         externalProcess.StartInfo.Verb = "runas";
                         externalProcess.Start();
                         externalProcess.WaitForExit();
+                        externalProcess.Dispose();
 
                         if (session != null)
                         {
@@ -710,16 +722,17 @@ namespace Ixvira.SmartRevit.Controllers
                                                     {
                                                         session.Log(string.Format("TOOlS4BIM DOCK : App Addin file found: {0}", addinFile));
                                                     }
-                                                    XmlReader reader = XmlReader.Create(addinFile);
-                                                    string dllPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
+                                                    string dllPath;
+                                                    using (XmlReader reader = XmlReader.Create(addinFile))
+                                                        dllPath = AppsController.RetrieveXmlElementValue(reader, "Assembly");
                                                     string folderAddin = Path.GetDirectoryName(addinFile);
                                                     var files = Directory.GetFiles(folderAddin, dllPath, SearchOption.AllDirectories);
                                                     if (files != null && files.Length > 0)
                                                     {
-                                                        // Same two-character strip: ".\Tool.dll" becomes
+                                                        // Same ".\" strip: ".\Tool.dll" becomes
                                                         // "Tool.dll", which is then combined with the
                                                         // manifest's folder.
-                                                        dllPath = dllPath.Substring(2, dllPath.Length - 2);
+                                                        dllPath = dllPath.StartsWith(".\\") ? dllPath.Substring(2, dllPath.Length - 2) : dllPath;
                                                         string fullPathToDll = Path.Combine(folderAddin, dllPath);
 
                                                         if (session != null)

@@ -159,10 +159,13 @@ namespace Ixvira.SmartRevit.Controllers
 
             }
         }
-        private void wc_DownloadProgressCompleated(object sender, AsyncCompletedEventArgs e)
+        private async void wc_DownloadProgressCompleated(object sender, AsyncCompletedEventArgs e)
         {
             try
             {
+                // A failed or cancelled download leaves no installer to run; its error is shown.
+                if (e.Cancelled || e.Error != null)
+                    throw e.Error ?? new OperationCanceledException();
                 if (downloadCompleated != null)
                 {
                     downloadCompleated();
@@ -176,7 +179,9 @@ namespace Ixvira.SmartRevit.Controllers
                 var arg = "/i \"" + InstallerpPath + "\" /norestart /qn";
                 process.StartInfo.Arguments = arg;
                 process.Start();
-                process.WaitForExit();
+                // Waited for off the calling thread, so a window raising this event stays
+                // responsive; the result is reported back on that thread's context.
+                await System.Threading.Tasks.Task.Run(() => process.WaitForExit());
                 if (installCompleated != null)
                 {
                     installCompleated(process.ExitCode);

@@ -27,20 +27,27 @@ namespace Ixvira.SmartRevit.Tests
             Assert.NotNull(InstalledAppsModel.FindApp(guid));
         }
 
+        /// <summary>
+        /// A tool whose download fails is left out; the manifest of the second names its assembly
+        /// without a folder.
+        /// </summary>
         [Fact]
         public void InstallingSeveralToolsAtOnceInstallsEach()
         {
             Session.EnsureStarted();
             string first = Session.NewGuid();
             string second = Session.NewGuid();
-            Session.WriteCatalogue(Session.StoreEntry("Batch One", first, "1.0.0"), Session.StoreEntry("Batch Two", second, "1.0.0"));
+            string failing = Session.NewGuid();
+            Session.WriteCatalogue(Session.UndownloadableEntry("Batch Failing", failing, "1.0.0"), Session.StoreEntry("Batch One", first, "1.0.0"),
+                Session.StoreEntry("Batch Two", second, "1.0.0", "SampleTool.dll"));
             ApplicationControllers.ReloadMyAppsFull();
 
-            ApplicationControllers.InstallAppsClicked(new List<AppDescription> { ApplicationControllers.MyApps.FindApp(first), ApplicationControllers.MyApps.FindApp(second) });
+            ApplicationControllers.InstallAppsClicked(new List<AppDescription> { ApplicationControllers.MyApps.FindApp(failing), ApplicationControllers.MyApps.FindApp(first), ApplicationControllers.MyApps.FindApp(second) });
 
             Session.WaitFor(() => ApplicationControllers.MyApps.FindApp(first).AppInstallStatus == AppStoreStatus.Installed
                 && ApplicationControllers.MyApps.FindApp(second).AppInstallStatus == AppStoreStatus.Installed);
             Assert.True(File.Exists(Path.Combine(Session.ToolsFolder, "Batch Two", "SampleTool.dtx")));
+            Assert.Equal(AppStoreStatus.NotInstalled, ApplicationControllers.MyApps.FindApp(failing).AppInstallStatus);
         }
     }
 }

@@ -54,5 +54,19 @@ namespace Ixvira.SmartRevit.Tests
             Assert.False(new UpdateCheckController(new Dock { Version = AssemblyAttributeUtils.AssemblyVersion }).IsDockUpdateAvailable);
             Assert.False(new UpdateCheckController(new Dock { Version = "0.9" }).IsDockUpdateAvailable);
         }
+
+        [Fact]
+        public void AFailedDockDownloadIsReportedAndNotInstalled()
+        {
+            Session.EnsureStarted();
+            int dialogs = Session.Dialogs.Count;
+            bool downloaded = false;
+            var checker = new UpdateCheckController(new Dock { Version = "9.0.0", InstallerUrl = new Uri(Path.Combine(Session.Root, "missing", "dock.msi")).AbsoluteUri });
+
+            checker.DownloadAndInstallDockUpdate(progress => { }, () => downloaded = true, exitCode => downloaded = true);
+
+            Session.WaitFor(() => Session.Dialogs.Count > dialogs);
+            Assert.False(downloaded);
+        }
     }
 }

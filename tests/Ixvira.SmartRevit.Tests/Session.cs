@@ -94,7 +94,7 @@ namespace Ixvira.SmartRevit.Tests
         /// <summary>
         /// A free tool on offer in the store, with its package.
         /// </summary>
-        internal static AppDescription StoreEntry(string name, string guid, string version)
+        internal static AppDescription StoreEntry(string name, string guid, string version, string assembly = @".\SampleTool.dll")
         {
             return new AppDescription
             {
@@ -102,18 +102,31 @@ namespace Ixvira.SmartRevit.Tests
                 AppName = name,
                 Version = version,
                 AppCommerceType = AppCommercialType.Free,
-                InstallerUrl = new Uri(MakePackage(name, guid, version)).AbsoluteUri
+                InstallerUrl = new Uri(MakePackage(name, guid, version, assembly)).AbsoluteUri
             };
         }
 
-        internal static string MakePackage(string name, string guid, string version)
+        /// <summary>
+        /// A store entry whose package is missing, so its download fails.
+        /// </summary>
+        internal static AppDescription UndownloadableEntry(string name, string guid, string version)
+        {
+            AppDescription app = StoreEntry(name, guid, version);
+            app.InstallerUrl = new Uri(Path.Combine(Root, "missing", guid + ".msi")).AbsoluteUri;
+            return app;
+        }
+
+        /// <summary>
+        /// The manifest names the assembly as given, by default ".\SampleTool.dll".
+        /// </summary>
+        internal static string MakePackage(string name, string guid, string version, string assembly = @".\SampleTool.dll")
         {
             string folder = Path.Combine(Root, "build", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string bin = Path.GetDirectoryName(typeof(Session).Assembly.Location);
             File.Copy(Path.Combine(bin, "SampleTool.dll"), Path.Combine(folder, "SampleTool.dll"));
             File.WriteAllText(Path.Combine(folder, "SampleTool.addin"),
-                "<RevitAddIns><AddIn Type=\"Application\"><Name>" + name + "</Name><Assembly>.\\SampleTool.dll</Assembly>" +
+                "<RevitAddIns><AddIn Type=\"Application\"><Name>" + name + "</Name><Assembly>" + assembly + "</Assembly>" +
                 "<FullClassName>SampleTool.SampleToolbar</FullClassName></AddIn></RevitAddIns>");
             var menu = new DocableMenu();
             menu.MenuGroups.Add(new DocableMenuGroup { Definition = new MenuGroupDefinition { Text = "Sample" } });

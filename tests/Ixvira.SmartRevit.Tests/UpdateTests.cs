@@ -17,13 +17,24 @@ namespace Ixvira.SmartRevit.Tests
         /// </summary>
         private static string InstallOlderVersion(string name)
         {
+            string guid = InstallVersionOne(name);
+            OfferInStore(Session.StoreEntry(name, guid, "2.0.0"));
+            return guid;
+        }
+
+        private static string InstallVersionOne(string name)
+        {
             Session.EnsureStarted();
             string guid = Session.NewGuid();
             AppDescription v1 = Session.StoreEntry(name, guid, "1.0.0");
             new MsiAppInstaller(new Uri(v1.InstallerUrl).LocalPath).InstallApp(v1, new ReadAppFromDtxController(), new RegisterAppToRegistryController());
-            Session.WriteCatalogue(Session.StoreEntry(name, guid, "2.0.0"));
-            ApplicationControllers.ReloadMyAppsFull();
             return guid;
+        }
+
+        private static void OfferInStore(params AppDescription[] apps)
+        {
+            Session.WriteCatalogue(apps);
+            ApplicationControllers.ReloadMyAppsFull();
         }
 
         private static string InstalledVersion(string guid)
@@ -64,12 +75,18 @@ namespace Ixvira.SmartRevit.Tests
             SettingsModel.UpdateActionSetting = UpdateAction.Auto;
             try
             {
-                string guid = InstallOlderVersion("Auto Updated Tool");
+                // The newer package of one names its assembly without a folder; the other's
+                // download fails, so that tool stays as it is.
+                string guid = InstallVersionOne("Auto Updated Tool");
+                string failing = InstallVersionOne("Auto Failing Tool");
+                OfferInStore(Session.UndownloadableEntry("Auto Failing Tool", failing, "2.0.0"), Session.StoreEntry("Auto Updated Tool", guid, "2.0.0", "SampleTool.dll"));
 
                 ApplicationControllers.AutoUpdateAllAps();
 
                 Assert.Equal("2.0.0", InstalledVersion(guid));
                 Assert.True(DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.IsAppMarkedForUpdate(guid));
+                Assert.Equal("1.0.0", InstalledVersion(failing));
+                Assert.False(DelayedClearOlderAppVersionsController.DelayedAppsForUpdate.IsAppMarkedForUpdate(failing));
             }
             finally
             {

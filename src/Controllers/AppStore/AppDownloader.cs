@@ -59,9 +59,10 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                     client.DownloadFileAsync(new System.Uri(url), destination + filename, app);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"),
+                    ex.Message));
             }
         }
 
@@ -86,8 +87,8 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                         {
 
                             _appsForDownload = apps;
-                            // start the tasks
-                            var downloadTasks = apps.Select(url => DownloadAppTask(url, tempFolder)).ToList();
+                            // start the tasks; a failed download gives null, so the others still go on
+                            var downloadTasks = apps.Select(url => DownloadAppTask(url, tempFolder).ContinueWith(t => t.Exception == null ? t.Result : null)).ToList();
                             // wait for all tasks to complete
                             var apps1 = await Task.WhenAll(downloadTasks);
                             // keep the apps whose installer was downloaded
@@ -96,7 +97,7 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                                 var appList = new List<AppDescription>();
                                 foreach (var a in apps1)
                                 {
-                                    if (!string.IsNullOrWhiteSpace(a.InstallTempFilePath))
+                                    if (a != null && !string.IsNullOrWhiteSpace(a.InstallTempFilePath))
                                     {
                                         if (InputOutputUtils.FileExists(a.InstallTempFilePath))
                                         {
@@ -109,7 +110,7 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                                 {
 
                                     if (AppsDownloaded != null)
-                                        AppsDownloaded(apps);
+                                        AppsDownloaded(appList);
 
                                 }
                             }
@@ -205,6 +206,9 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
         {
             try
             {
+                // A failed or cancelled download has no file to install; its error is shown instead.
+                if (e.Cancelled || e.Error != null)
+                    throw e.Error ?? new OperationCanceledException();
                 AppDescription app = e.UserState as AppDescription;
                 string tempFolder = ApplicationControllers.GetTemporaryPath();
                 string url = app.InstallerUrl;
@@ -276,7 +280,7 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                             {
                                 if (Progress.IsShown) Progress.SetStatus(Localization.GetString("labelDownloadedAppsForUpdate", "Apps for update downloaded"));
                                 if (AppsDownloadedForUpdate != null)
-                                    AppsDownloadedForUpdate(apps);
+                                    AppsDownloadedForUpdate(updatedApps);
                             }
                         }
                         else
