@@ -294,8 +294,8 @@ namespace Ixvira.SmartRevit
                     return;
                 }
 
-                // With no installer URL there is nothing to download, whatever the status is.
-                if (String.IsNullOrWhiteSpace(app.InstallerUrl))
+                // With no installer URL there is nothing to download; an installed app needs none.
+                if (String.IsNullOrWhiteSpace(app.InstallerUrl) && app.AppInstallStatus != AppStoreStatus.Installed)
                 {
                     ModalContentMessageBoxUtils.ShowMessage(String.Format(Localization.GetString("messageAppIsNotAvailableInStore", "App \"{0}\" is not available at this moment. Please contact provider for detailed information."), app.AppName));
                     return;
@@ -304,9 +304,8 @@ namespace Ixvira.SmartRevit
                 switch (app.AppInstallStatus)
                 {
                     case AppStoreStatus.NotInstalled:
-                        // For a pack, only tools not yet installed are downloaded. If FindApp
-                        // returns null, the exception is swallowed and the remaining tools are
-                        // skipped.
+                        // For a pack, only tools not yet installed are downloaded. A tool that
+                        // FindApp does not find among the shop's apps is skipped.
                         if (app is Pack)
                         {
                             var pack = app as Pack;
@@ -314,7 +313,7 @@ namespace Ixvira.SmartRevit
                             foreach (string tool in pack.ToolsInPack)
                             {
                                 AppDescription installApp = apps.FindApp(tool);
-                                if (!installApp.IsAppInstalled())
+                                if (installApp != null && !installApp.IsAppInstalled())
                                 {
                                     DownloadAndInstallApp(installApp);
                                 }

@@ -45,18 +45,25 @@ namespace Ixvira.SmartRevit.Utils
                     string xpsPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xps");
 
                     XpsDocument xpsDoc = new XpsDocument(xpsPath, FileAccess.Write);
-                    XpsDocumentWriter xw = XpsDocument.CreateXpsDocumentWriter(xpsDoc);
+                    try
+                    {
+                        XpsDocumentWriter xw = XpsDocument.CreateXpsDocumentWriter(xpsDoc);
 
-                    xw.Write(doc);
-                    // The XPS package must be closed before conversion so its contents are flushed
-                    // to disk; if an exception occurs first, the temp file is not deleted.
-                    xpsDoc.Close();
+                        xw.Write(doc);
+                        // The XPS package must be closed before conversion so its contents are
+                        // flushed to disk.
+                        xpsDoc.Close();
 
-                    // This outputs the PDF
-                    XpsConverter.Convert(xpsPath, pdfPath, 0);
-
-                    // We want to delete the XPS since it's only a temporary file
-                    File.Delete(xpsPath);
+                        // This outputs the PDF
+                        XpsConverter.Convert(xpsPath, pdfPath, 0);
+                    }
+                    finally
+                    {
+                        // We want to delete the XPS since it's only a temporary file, also when
+                        // writing or converting failed
+                        xpsDoc.Close();
+                        File.Delete(xpsPath);
+                    }
                 }
             }
             catch (Exception e)

@@ -7,13 +7,13 @@ namespace Ixvira.SmartRevit.Utils
     public static class ReflectionUtils
     {
         /// <summary>
-        /// Returns only the first type assignable to T in the assembly's declaration order, which
-        /// can be T itself when T is declared there; null if none. GetTypes throws if any type
-        /// fails to load.
+        /// Returns only the first concrete type assignable to T in the assembly's declaration
+        /// order, so T itself and abstract types are passed over; null if none. GetTypes throws if
+        /// any type fails to load.
         /// </summary>
         public static Type GetInterfaceImplementations<T>(Assembly assembly)
         {
-            var allTypes = assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t));
+            var allTypes = assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract);
             return allTypes.FirstOrDefault();
         }
 

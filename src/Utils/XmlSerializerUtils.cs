@@ -15,9 +15,8 @@ namespace Ixvira.SmartRevit.Utils
             {
 
                 // The custom resolver is used only when the default proxy maps the URL somewhere
-                // else. The check compares a Uri to a string, so object.Equals is false whenever
-                // the proxy Uri is not null.
-                if (Start.UseDefaultProxy && !object.Equals(System.Net.WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), url))
+                // else; a bypassed address comes back as the same Uri.
+                if (Start.UseDefaultProxy && !object.Equals(System.Net.WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), new Uri(url)))
                 {
                     XmlReaderSettings settings = new XmlReaderSettings();
                     XmlUrlResolver resolver = new XmlUrlResolver();

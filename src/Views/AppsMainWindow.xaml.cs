@@ -220,10 +220,12 @@ namespace Ixvira.SmartRevit.Views
             {
                 if (!string.IsNullOrWhiteSpace(UiStateModel.ActiveAppGuid))
                 {
+                    // Kept before the menu is rebuilt, as its first group's expansion records itself.
+                    string activeMenuGroupHeader = UiStateModel.ActiveMenuGroupHeader;
                     this.CreateSubMenuFromAppGuid(UiStateModel.ActiveAppGuid);
                     this.SelectAppInListView(UiStateModel.ActiveAppGuid);
 
-                    if (!string.IsNullOrWhiteSpace(UiStateModel.ActiveMenuGroupHeader))
+                    if (!string.IsNullOrWhiteSpace(activeMenuGroupHeader))
                     {
                         foreach (var elem in this.MenuPanel.Children)
                         {
@@ -243,7 +245,7 @@ namespace Ixvira.SmartRevit.Views
                                         var xPlorerSection = (XPlorerSection)elmChild;
 
                                         if (xPlorerSection.Header.ToString() ==
-                                            UiStateModel.ActiveMenuGroupHeader)
+                                            activeMenuGroupHeader)
                                         {
                                             xPlorerSection.IsExpanded = true;
                                             break;

@@ -59,14 +59,7 @@ namespace Ixvira.SmartRevit.Views
         {
             InitializeComponent();
 
-            // This handler rebuilds the list whenever the app set is reloaded. It is removed again
-            // on Unloaded.
-            ApplicationControllers.AppsReloaded += RefreshBindings;
             this.BindData();
-
-            // The handler is removed on Unloaded, so the page stops reacting once it leaves the
-            // visual tree.
-            ApplicationControllers.ActivateAppClick += ActivateAppClick; // Subscribe for event
         }
 
         /// <summary>
@@ -517,6 +510,11 @@ namespace Ixvira.SmartRevit.Views
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         private void Page_Loaded_1(object sender, RoutedEventArgs e)
         {
+            // This handler rebuilds the list whenever the app set is reloaded. Both handlers are
+            // removed on Unloaded and added again each time the page is loaded, so the page
+            // reacts only while it is in the visual tree.
+            ApplicationControllers.AppsReloaded += RefreshBindings;
+            ApplicationControllers.ActivateAppClick += ActivateAppClick; // Subscribe for event
             // The details panel starts hidden until a tool is selected.
             this.appDescriptionPanel.Visibility = Visibility.Collapsed;
             ThemeManager.ApplyCurrentTheme(this);

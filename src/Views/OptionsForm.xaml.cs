@@ -89,9 +89,9 @@ namespace Ixvira.SmartRevit.Views
         /// </summary>
         private void buttonSave_Click(object sender, RoutedEventArgs e)
         {
+            bool save = true;
             try
             {
-                bool save = true;
 
              
                 try
@@ -153,11 +153,14 @@ namespace Ixvira.SmartRevit.Views
 
                 
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                save = false;
+                MessageBoxUtils.ShowErrorMessage(string.Format(Ac.Mui.Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
+            }
 
-            // DialogResult is true even when saving was declined or threw.
-            DialogResult = true;
+            // DialogResult is true only when the settings were saved.
+            DialogResult = save;
 
             Close();
         }

@@ -264,8 +264,13 @@ namespace Ixvira.SmartRevit.Views
                 BitmapSource img = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                     hBitMap, IntPtr.Zero, System.Windows.Int32Rect.Empty,
                     System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                // The image holds its own copy, so the bitmap handle is released here.
+                DeleteObject(hBitMap);
                 return img;
             }
+
+            [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+            private static extern bool DeleteObject(IntPtr hObject);
         }
 
         /// <summary>

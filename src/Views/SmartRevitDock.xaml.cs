@@ -238,10 +238,14 @@ namespace Ixvira.SmartRevit.Views
             modalPresenter.Height = this.Height / dy;
 
             // GetAdornerLayer returns null when no adorner layer is found above the element, so
-            // the prompt adorners are added only once the page has loaded.
+            // the prompt adorners are added only once the page has loaded, and only on the first
+            // Loaded that finds the buttons without them.
             AdornerLayer buttonsAdornerLayer = AdornerLayer.GetAdornerLayer(gridButtonsContainer);
-            buttonsAdornerLayer.Add(new PromptAdorner(btnMyTools));
-            buttonsAdornerLayer.Add(new PromptAdorner(btnNews));
+            if (buttonsAdornerLayer.GetAdorners(btnMyTools) == null)
+            {
+                buttonsAdornerLayer.Add(new PromptAdorner(btnMyTools));
+                buttonsAdornerLayer.Add(new PromptAdorner(btnNews));
+            }
         }
         private double dx = 1, dy = 1;
         #endregion

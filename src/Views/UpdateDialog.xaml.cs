@@ -43,12 +43,14 @@ namespace Ixvira.SmartRevit.Views
             {
                 labelProgressBar.Content = Ac.Mui.Localization.GetString("messageDownloadingUpdate", "Downloading update...");
                 
-                // Any exception here is swallowed, so a failed start leaves only the label text
-                // changed.
+                // A failed start is shown and closes the dialog, as a failed install does.
                 ApplicationControllers.DockUpdateChecker.DownloadAndInstallDockUpdate(DownloadProgressChanged, DownloadProgressCompleated, InstallCompleated);
             }
-            catch 
-            { }
+            catch (Exception ex)
+            {
+                MessageBoxUtils.ShowErrorMessage(string.Format(Ac.Mui.Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
+                Close();
+            }
         }
 
         private void DownloadProgressChanged(int progressPercentage)
