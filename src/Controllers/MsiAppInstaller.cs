@@ -28,8 +28,9 @@ namespace Ixvira.SmartRevit.Controllers
         public static event Action<List<AppDescription>> AppsInstalled;
         public static event Action<List<SmartRevitAppBase>> AppsUpdateInstalled;
         /// <summary>
-        /// Used only as the ProductName source when an app has no name. The parameterless
-        /// constructor leaves it empty.
+        /// The package InstallApp installs, also its ProductName source when the app has no name;
+        /// the list overloads read each app's own package instead. The parameterless constructor
+        /// leaves it empty.
         /// </summary>
         string fullPathToMSI = "";
         public MsiAppInstaller()
