@@ -74,8 +74,7 @@ namespace Ixvira.SmartRevit.Controllers
 
         public static Assembly LoadAssembly(string AssemblyLocation)
         {
-            Assembly AssemblyOBJ = Assembly.LoadFrom(AssemblyLocation);
-            return AssemblyOBJ;
+            return Assembly.LoadFrom(AssemblyLocation);
         }
 
         private static System.Reflection.Assembly CheckLoaded(System.Object sender, System.ResolveEventArgs args)

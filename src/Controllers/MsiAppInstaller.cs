@@ -110,15 +110,15 @@ namespace Ixvira.SmartRevit.Controllers
                     {
                         try
                         {
-                            string menu;
+                            string assemblyFileName;
                             // Only the file name after the last backslash of the Assembly value is
                             // kept. It is then searched for anywhere below the manifest folder, so
                             // the relative path in the manifest does not have to match the
                             // extracted layout.
                             using (XmlReader reader = XmlReader.Create(addinFile))
-                                menu = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last().ToString();
+                                assemblyFileName = AppsController.RetrieveXmlElementValue(reader, "Assembly").Split('\\').Last();
                             string folderAddin = Path.GetDirectoryName(addinFile);
-                            var files = Directory.GetFiles(folderAddin, menu, SearchOption.AllDirectories);
+                            var files = Directory.GetFiles(folderAddin, assemblyFileName, SearchOption.AllDirectories);
                             if (files != null && files.Length > 0)
                             {
                                 // When several copies of the assembly are found, the shortest path
@@ -136,7 +136,7 @@ namespace Ixvira.SmartRevit.Controllers
                             }
                             else
                             {
-                                ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, menu));
+                                ModalContentMessageBoxUtils.ShowMessage(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, assemblyFileName));
                             }
                         }
                         catch (Exception ee)
@@ -166,7 +166,7 @@ namespace Ixvira.SmartRevit.Controllers
             {
                 if (CollectionUtils.IsNullOrEmptyIList(apps) == false)
                 {
-                    if (apps.Any(x => InputOutputUtils.FileExists(x.InstallTempFilePath)))
+                    if (apps.Any(x => IOUtils.FileExists(x.InstallTempFilePath)))
                     {
                         MsiAppInstaller installer = new MsiAppInstaller();
                         installer.InstallApps(apps, new ReadAppFromDtxController(), new RegisterAppToRegistryController());
@@ -199,7 +199,7 @@ namespace Ixvira.SmartRevit.Controllers
                 if (CollectionUtils.IsNullOrEmptyIList(apps) == false)
                 {
 
-                    if (apps.Any(x => InputOutputUtils.FileExists(x.InstallTempFilePath)))
+                    if (apps.Any(x => IOUtils.FileExists(x.InstallTempFilePath)))
                     {
                         if (Ac.Gui.Forms.Progress.IsShown)
                         {
@@ -218,7 +218,7 @@ namespace Ixvira.SmartRevit.Controllers
                         {
                             Ac.Gui.Forms.Progress.Hide();
                         }
-                        System.Windows.Forms.MessageBox.Show(Ac.Mui.Localization.GetString("messageNoInstallationFilesFound", "No installation files were found"), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                        System.Windows.Forms.MessageBox.Show(Ac.Mui.Localization.GetString("messageNoInstallationFilesFound", "No installation files were found"), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                     }
                 }
                 else
@@ -227,7 +227,7 @@ namespace Ixvira.SmartRevit.Controllers
                     {
                         Ac.Gui.Forms.Progress.Hide();
                     }
-                    System.Windows.Forms.MessageBox.Show(Ac.Mui.Localization.GetString("messageNoInstallationFilesFound", "No installation files were found"), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                    System.Windows.Forms.MessageBox.Show(Ac.Mui.Localization.GetString("messageNoInstallationFilesFound", "No installation files were found"), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             }
             catch (Exception e)
@@ -236,7 +236,7 @@ namespace Ixvira.SmartRevit.Controllers
                 {
                     Ac.Gui.Forms.Progress.Hide();
                 }
-                System.Windows.Forms.MessageBox.Show(string.Format(Ac.Mui.Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), e.Message), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
+                System.Windows.Forms.MessageBox.Show(string.Format(Ac.Mui.Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), e.Message), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
         }
 
@@ -430,7 +430,7 @@ namespace Ixvira.SmartRevit.Controllers
                                             {
                                                 Ac.Gui.Forms.Progress.Hide();
                                             }
-                                            System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, dllPath), Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                                            System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageAppDllFileNotFound", "Application's \"{0}\" install error.\nAssembly file \"{1}\" was not found."), appName, dllPath), Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                                         }
                                     }
                                 }
@@ -440,7 +440,7 @@ namespace Ixvira.SmartRevit.Controllers
                                     {
                                         Ac.Gui.Forms.Progress.Hide();
                                     }
-                                    System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ee.Message), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                                    System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ee.Message), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                                     // An error on any manifest stops processing of all remaining
                                     // apps. Apps already added to the result list stay in it.
                                     break;
@@ -453,7 +453,7 @@ namespace Ixvira.SmartRevit.Controllers
                                 {
                                     Ac.Gui.Forms.Progress.Hide();
                                 }
-                                System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageInstalledAppFilesNotFound", "Extracted app:\n{0},\naddin file was not found in:\n{1}"), appName, app.InstallPathFinal), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                                System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageInstalledAppFilesNotFound", "Extracted app:\n{0},\naddin file was not found in:\n{1}"), appName, app.InstallPathFinal), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                             }
                         }
                     }
@@ -470,7 +470,7 @@ namespace Ixvira.SmartRevit.Controllers
                 {
                     Ac.Gui.Forms.Progress.Hide();
                 }
-                System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), e.Message), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                System.Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), e.Message), Ac.Mui.Localization.GetString("labelTOOLS4BIMDock"), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
             }
             return installedApps;
         }
@@ -627,11 +627,11 @@ namespace Ixvira.SmartRevit.Controllers
             {
                 List<Tuple<App, string>> appFolders = new List<Tuple<App, string>>();
                 string argumentOfExtractionProcess = "";
-                foreach (var app1 in appsMsiFiles)
+                foreach (var app in appsMsiFiles)
                 {
                     try
                     {
-                        string appName = GetAppName(app1.FinalLocation);
+                        string appName = GetAppName(app.FinalLocation);
                         // Package product names may end with " <Revit version>". That suffix is
                         // removed so the folder is keyed by the bare app name. The version folder
                         // already sits under a Revit-version level.
@@ -639,7 +639,7 @@ namespace Ixvira.SmartRevit.Controllers
                         {
                             appName = appName.Replace(" " + ApplicationControllers.CurrentRevitVersion, "");
                         }
-                        string installVersionNumber = GetProductVersion(app1.FinalLocation);
+                        string installVersionNumber = GetProductVersion(app.FinalLocation);
                         string folder = GetInstallFolder(appName, installVersionNumber);
 
                         // Arguments accumulate as quoted pairs of package path and target folder
@@ -647,15 +647,15 @@ namespace Ixvira.SmartRevit.Controllers
                         // are skipped here and never passed to the extractor.
                         if (string.IsNullOrWhiteSpace(argumentOfExtractionProcess))
                         {
-                            argumentOfExtractionProcess = "\"" + app1.FinalLocation + "\" " + "\"" + folder + "\"";
+                            argumentOfExtractionProcess = "\"" + app.FinalLocation + "\" " + "\"" + folder + "\"";
                         }
                         else
                         {
-                            argumentOfExtractionProcess += " " + "\"" + app1.FinalLocation + "\" " + "\"" + folder + "\"";
+                            argumentOfExtractionProcess += " " + "\"" + app.FinalLocation + "\" " + "\"" + folder + "\"";
                         }
                         // Each app is paired with its target folder so the post-extraction scan
                         // can match manifests back to the app's ribbon and favourites options.
-                        appFolders.Add(new Tuple<App, string>(app1, folder));
+                        appFolders.Add(new Tuple<App, string>(app, folder));
                     }
                     catch (Exception e)
                     {
@@ -690,7 +690,7 @@ namespace Ixvira.SmartRevit.Controllers
 
                         if (session != null)
                         {
-                            session.Log(string.Format("TOOlS4BIM DOCK : Extraction process completed"));
+                            session.Log("TOOlS4BIM DOCK : Extraction process completed");
                         }
 
                         if (CollectionUtils.IsNullOrEmptyIList(appFolders) == false)

@@ -76,8 +76,7 @@ namespace Ixvira.SmartRevit.Controllers
                 appInstallInfo = new Ac.Dock.AppRemover.Model.Install.InstallInfo();
             }
             // Records the root keys and the tool's GUID key so the remover knows which keys this
-            // install touched. Entries are added on every call, and the shown code does not check
-            // for duplicates.
+            // install touched. Entries are added on every call; duplicates are not checked for.
             appInstallInfo.UsedRootRegistryKeys.Add(RegistyConstants.Software);
             appInstallInfo.UsedRootRegistryKeys.Add(RegistyConstants.Owner);
             appInstallInfo.UsedRootRegistryKeys.Add(RegistyConstants.LauncherName);
@@ -337,10 +336,10 @@ namespace Ixvira.SmartRevit.Controllers
                                     {
                                         // Paid is only a placeholder for the out argument. When
                                         // parsing fails, AppCommerceType keeps its model default.
-                                        AppCommercialType temp = AppCommercialType.Paid;
-                                        if (Enum.TryParse<AppCommercialType>(appCommerceTypeStr, out temp))
+                                        AppCommercialType appCommerceType = AppCommercialType.Paid;
+                                        if (Enum.TryParse<AppCommercialType>(appCommerceTypeStr, out appCommerceType))
                                         {
-                                            app.AppCommerceType = temp;
+                                            app.AppCommerceType = appCommerceType;
                                         }
                                     }
                                 }

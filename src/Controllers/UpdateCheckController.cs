@@ -176,8 +176,7 @@ namespace Ixvira.SmartRevit.Controllers
                 process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 process.StartInfo.FileName = "msiexec";
                 process.StartInfo.Verb = "runas";
-                var arg = "/i \"" + InstallerpPath + "\" /norestart /qn";
-                process.StartInfo.Arguments = arg;
+                process.StartInfo.Arguments = "/i \"" + InstallerpPath + "\" /norestart /qn";
                 process.Start();
                 // Waited for off the calling thread, so a window raising this event stays
                 // responsive; the result is reported back on that thread's context.

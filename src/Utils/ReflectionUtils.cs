@@ -13,16 +13,14 @@ namespace Ixvira.SmartRevit.Utils
         /// </summary>
         public static Type GetInterfaceImplementations<T>(Assembly assembly)
         {
-            var allTypes = assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract);
-            return allTypes.FirstOrDefault();
+            return assembly.GetTypes().Where(t => typeof(T).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract).FirstOrDefault();
         }
 
         public static Type FindType(Assembly assembly, string typeName)
         {
             // Matches the simple name only, so types with the same name in different namespaces
             // are ambiguous and the first one wins.
-            var allTypes = assembly.GetTypes().Where(type => type.Name == typeName);
-            return allTypes.FirstOrDefault();
+            return assembly.GetTypes().Where(type => type.Name == typeName).FirstOrDefault();
         }
 
         public static MethodInfo GetMethod<T>(string name)
@@ -30,8 +28,7 @@ namespace Ixvira.SmartRevit.Utils
             var type = typeof (T);
             // Finds only non-public instance methods; public or static methods with this name
             // return null.
-            var methodInfo = type.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
-            return methodInfo;
+            return type.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
         }
     }
 }

@@ -88,18 +88,18 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
 
                             _appsForDownload = apps;
                             // start the tasks; a failed download gives null, so the others still go on
-                            var downloadTasks = apps.Select(url => DownloadAppTask(url, tempFolder).ContinueWith(t => t.Exception == null ? t.Result : null)).ToList();
+                            var downloadTasks = apps.Select(app => DownloadAppTask(app, tempFolder).ContinueWith(t => t.Exception == null ? t.Result : null)).ToList();
                             // wait for all tasks to complete
-                            var apps1 = await Task.WhenAll(downloadTasks);
+                            var downloadedApps = await Task.WhenAll(downloadTasks);
                             // keep the apps whose installer was downloaded
-                            if (!CollectionUtils.IsNullOrEmptyIList(apps1))
+                            if (!CollectionUtils.IsNullOrEmptyIList(downloadedApps))
                             {
                                 var appList = new List<AppDescription>();
-                                foreach (var a in apps1)
+                                foreach (var a in downloadedApps)
                                 {
                                     if (a != null && !string.IsNullOrWhiteSpace(a.InstallTempFilePath))
                                     {
-                                        if (InputOutputUtils.FileExists(a.InstallTempFilePath))
+                                        if (IOUtils.FileExists(a.InstallTempFilePath))
                                         {
                                             appList.Add(a);
                                         }
@@ -162,7 +162,7 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                 client.DownloadProgressChanged += wc_DownloadProgressChangedTask;
                 await client.DownloadFileTaskAsync(new System.Uri(url), tempFolder + filename);
                 string appPath = Path.Combine(tempFolder, filename);
-                if (InputOutputUtils.FileExists(appPath))
+                if (IOUtils.FileExists(appPath))
                 {
                     app.InstallTempFilePath = appPath;
                 }
@@ -262,7 +262,7 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                                     if (!string.IsNullOrWhiteSpace(downloadedApp.InstallTempFilePath))
                                     {
 
-                                        if (InputOutputUtils.FileExists(downloadedApp.InstallTempFilePath))
+                                        if (IOUtils.FileExists(downloadedApp.InstallTempFilePath))
                                         {
                                             updatedApps.Add(downloadedApp);
                                         }
@@ -338,7 +338,7 @@ namespace Ixvira.SmartRevit.Controllers.AppStore
                 client.DownloadProgressChanged += wc_DownloadProgressChangedTask;
                 client.DownloadFile(new System.Uri(url), tempFolder + filename);
                 string appPath = Path.Combine(tempFolder, filename);
-                if (InputOutputUtils.FileExists(appPath))
+                if (IOUtils.FileExists(appPath))
                 {
                     app.InstallTempFilePath = appPath;
                 }

@@ -225,7 +225,7 @@ namespace Ixvira.SmartRevit.Controllers.UninstallApp
                             ApplicationControllers.CurrentRevitVersion,
                             app.AppName);
 
-                        string appPath_Roaming1 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                        string appPath_RoamingAlternative = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                             MsiAppInstaller.FolderDockToolsAlternative,
                             ApplicationControllers.CurrentRevitVersion,
                            app.AppName + " " + ApplicationControllers.CurrentRevitVersion);
@@ -233,34 +233,34 @@ namespace Ixvira.SmartRevit.Controllers.UninstallApp
                         if (Directory.Exists(appPath_Roaming))
                             foldersToDelete.Add(appPath_Roaming);
 
-                        if (Directory.Exists(appPath_Roaming1))
-                            foldersToDelete.Add(appPath_Roaming1);
+                        if (Directory.Exists(appPath_RoamingAlternative))
+                            foldersToDelete.Add(appPath_RoamingAlternative);
                     }
 
                     //1. Check the apps registry key
-                    string registryKeyName = String.Empty;
-                    RegistryUtils.GetAppsRegistryKey(SettingsModel.GetRegistryHive(), app.RevitVersion, false, ref registryKeyName);
-                    if (!String.IsNullOrWhiteSpace(registryKeyName))
+                    string errorMessage = String.Empty;
+                    RegistryUtils.GetAppsRegistryKey(SettingsModel.GetRegistryHive(), app.RevitVersion, false, ref errorMessage);
+                    if (!String.IsNullOrWhiteSpace(errorMessage))
                     {
                         if (!String.IsNullOrWhiteSpace(app.AppName))
                         {
-                            MessageBoxUtils.ShowErrorMessage(String.Format(Localization.GetString("messageUninstallError", "Unexpected app's {0} uninstall error occurred:\n{1}"), app.AppName, registryKeyName));
+                            MessageBoxUtils.ShowErrorMessage(String.Format(Localization.GetString("messageUninstallError", "Unexpected app's {0} uninstall error occurred:\n{1}"), app.AppName, errorMessage));
                         }
                         else
                         {
-                            MessageBoxUtils.ShowErrorMessage(String.Format(Localization.GetString("messageUnexpectedUninstallError", "Unexpected app uninstall error occurred:\n{0}"), registryKeyName));
+                            MessageBoxUtils.ShowErrorMessage(String.Format(Localization.GetString("messageUnexpectedUninstallError", "Unexpected app uninstall error occurred:\n{0}"), errorMessage));
                         }
 
                         return;
                     }
 
-                    var install = new UninstallAppController();
+                    var uninstaller = new UninstallAppController();
                     var guidList = new List<String>() { app.AppGUID };
 
                     //remove registry key of the app
                     var listRegistryAppSubKeys = new List<String>() { RegistyConstants.Software, RegistyConstants.Owner, RegistyConstants.LauncherName, RegistyConstants.Apps, app.RevitVersion };
 
-                    if (install.DeleteRegistryInformation(false, SettingsModel.InstallAppsInProgramData, guidList, listRegistryAppSubKeys) == InstallResult.Success)
+                    if (uninstaller.DeleteRegistryInformation(false, SettingsModel.InstallAppsInProgramData, guidList, listRegistryAppSubKeys) == InstallResult.Success)
                     {
                         DeleteFolders(foldersToDelete, true);
                     }

@@ -31,7 +31,7 @@ namespace Ixvira.SmartRevit.Controllers.UpdateApp
             {
                 if (_singletonInstance == null)
                 {
-                    // Created lazily from disk on first use. The shown code has no locking.
+                    // Created lazily from disk on first use; there is no locking.
                     _singletonInstance = DelayedClearOlderAppVersionsController.Load();
                 }
                 return _singletonInstance;
@@ -82,20 +82,20 @@ namespace Ixvira.SmartRevit.Controllers.UpdateApp
         {
             string path = Path.Combine(Path.Combine(SettingsModel.GetRooFolderForInstall(Environment.SpecialFolderOption.Create), MsiAppInstaller.FolderDockTools, ApplicationControllers.CurrentRevitVersion), "DelayedAppsForClearAfterUpdate.xml");
 
-            DelayedClearOlderAppVersionsController obj = null;
+            DelayedClearOlderAppVersionsController controller = null;
             
             try
             {
-                obj = XmlSerializerUtils.DeserializeXmlFromPath(typeof(DelayedClearOlderAppVersionsController), path) as DelayedClearOlderAppVersionsController;
+                controller = XmlSerializerUtils.DeserializeXmlFromPath(typeof(DelayedClearOlderAppVersionsController), path) as DelayedClearOlderAppVersionsController;
             }
             catch { }
 
             // A missing or unreadable file yields an empty list.
-            if (obj == null)
+            if (controller == null)
             {
-                obj = new DelayedClearOlderAppVersionsController();
+                controller = new DelayedClearOlderAppVersionsController();
             }
-            return obj;
+            return controller;
         }
 
 
