@@ -58,8 +58,8 @@ namespace Ixvira.SmartRevit
         /// </summary>
         public static event Action AppsReloaded
         {
-            add { appsReloaded = (Action)Delegate.Combine(appsReloaded, value); }
-            remove { appsReloaded = (Action)Delegate.Remove(appsReloaded, value); }
+            add { appsReloaded += value; }
+            remove { appsReloaded -= value; }
         }
 
         /// <summary>
@@ -207,8 +207,7 @@ namespace Ixvira.SmartRevit
 
         public static void RefreshActivationInShop()
         {
-            var availableShopApps = MyApps.GetAvailableShopApps();
-            ActivatedAppsController.RefreshStatusOfActivatedApps(availableShopApps);
+            ActivatedAppsController.RefreshStatusOfActivatedApps(MyApps.GetAvailableShopApps());
             // Refreshes both the shop list and My tools so the two views agree on activation
             // status.
             ActivatedAppsController.RefreshStatusOfActivatedApps(MyApps.MyApps);
@@ -416,10 +415,10 @@ namespace Ixvira.SmartRevit
                     // return null and the click is skipped.
                     MainFrame.Source = new Uri(@"AppsMainWindow.xaml", UriKind.Relative);
                    
-                    object objAppsmain = MainFrame.FindName("btnApps");
-                    if (objAppsmain != null)
+                    object appsButton = MainFrame.FindName("btnApps");
+                    if (appsButton != null)
                     {
-                        System.Windows.Controls.Button clickButton = objAppsmain as System.Windows.Controls.Button;
+                        System.Windows.Controls.Button clickButton = appsButton as System.Windows.Controls.Button;
                         clickButton.RaiseEvent(new System.Windows.RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
                     }
                 }
@@ -443,10 +442,10 @@ namespace Ixvira.SmartRevit
                     // loads.
                     OpenMyTools = true;                    
                     MainFrame.Source = new Uri(@"AppStoremainWindow.xaml", UriKind.Relative);                    
-                    Object objAppsStoreMain = MainFrame.FindName("btnMyTools");
-                    if (objAppsStoreMain != null)
+                    Object myToolsButton = MainFrame.FindName("btnMyTools");
+                    if (myToolsButton != null)
                     {
-                        var clickButton = objAppsStoreMain as System.Windows.Controls.Button;
+                        var clickButton = myToolsButton as System.Windows.Controls.Button;
                         clickButton.RaiseEvent(new System.Windows.RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
                     }
                 }
@@ -682,7 +681,7 @@ namespace Ixvira.SmartRevit
                 {
                     AppForTrial = app;
                     // The page is looked up but not used further.
-                    var appstorePage = VisualTreeUtils.FindAncestor<System.Windows.Controls.Page>(MainFrame);
+                    VisualTreeUtils.FindAncestor<System.Windows.Controls.Page>(MainFrame);
                     ModalContentMessageBoxUtils.ShowTrialForm();
                     
                 }

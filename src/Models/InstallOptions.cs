@@ -221,10 +221,10 @@ namespace Ixvira.SmartRevit.Models
         public DockConfig() { }
 
         /// <summary>
-        /// configPathReadFrom is not used here. Appearance settings are applied before the license
+        /// configDirectory is not used here. Appearance settings are applied before the license
         /// path.
         /// </summary>
-        public void ProceedSettings(Session session, string configPathReadFrom)
+        public void ProceedSettings(Session session, string configDirectory)
         {
             if (session != null)
                 session.Log("TOOlS4BIM DOCK : Reading dock options");

@@ -73,8 +73,7 @@ namespace Ixvira.SmartRevit.Models
                 if (y == null)
                     return 1;
 
-                var isCompare = string.Compare(x.AppName, y.AppName);
-                return isCompare;
+                return string.Compare(x.AppName, y.AppName);
             }
         }
 

@@ -316,8 +316,7 @@ namespace Ixvira.SmartRevit.Models.MyApps
         /// </summary>
         public AppDescription FindApp(string appGuid)
         {
-            AppDescription appFound = this.MyApps.FirstOrDefault(x => x.AppGUID == appGuid);
-            return appFound;
+            return this.MyApps.FirstOrDefault(x => x.AppGUID == appGuid);
         }
 
         private void FillAppInstallStatus(AppDescription app)

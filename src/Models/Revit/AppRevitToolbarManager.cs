@@ -145,9 +145,8 @@ namespace Ixvira.SmartRevit.Models.Revit
             {
                 if (app != null)
                 {
-                    bool cancel = await ModalContentMessageBoxUtils.ShowFreeToolClientInfo();
-                    // Despite the name, a true result is what lets the toggle go ahead.
-                    if (cancel)
+                    bool isOK = await ModalContentMessageBoxUtils.ShowFreeToolClientInfo();
+                    if (isOK)
                     {
                         CreateOrHide(app);
                     }
