@@ -111,7 +111,7 @@ namespace Ixvira.SmartRevit.Views
             {
                 var xPlorerItem = (XPlorerItem)e.OriginalSource;
 
-                var oMenuItem = ((FrameworkElement)xPlorerItem).DataContext as DockableMenuItem;
+                var oMenuItem = xPlorerItem.DataContext as DockableMenuItem;
 
                 if (oMenuItem != null)
                 {
@@ -121,20 +121,20 @@ namespace Ixvira.SmartRevit.Views
 
                     var type = appAssembly.GetType(oMenuItem.ClassName);
 
-                    var objHandle = Activator.CreateInstance(type);
+                    var commandInstance = Activator.CreateInstance(type);
 
                     ISmartRevitAppWithResult startInstanceDockApi = null;
                     IExternalCommand startInstanceRevitAPI = null;
 
                     // A dock-API tool takes precedence; a type implementing neither interface
                     // still queues the selection restore but no command.
-                    if (objHandle is ISmartRevitAppWithResult)
+                    if (commandInstance is ISmartRevitAppWithResult)
                     {
-                        startInstanceDockApi = ((ISmartRevitAppWithResult)objHandle);
+                        startInstanceDockApi = ((ISmartRevitAppWithResult)commandInstance);
                     }
-                    else if (objHandle is IExternalCommand)
+                    else if (commandInstance is IExternalCommand)
                     {
-                        startInstanceRevitAPI = ((IExternalCommand)objHandle);
+                        startInstanceRevitAPI = ((IExternalCommand)commandInstance);
                     }
 
       
@@ -436,11 +436,11 @@ namespace Ixvira.SmartRevit.Views
 
                         foreach (DocableMenuGroup menuGroup in oSmartRevitAppModel.Menu.MenuGroups)
                         {
-                            XPlorerSection oExpandableXmlNode = new XPlorerSection();
+                            XPlorerSection oMenuGroupSection = new XPlorerSection();
                             // Subscribed before the first group is expanded, so the automatic
                             // expansion also records it as the saved group.
-                            oExpandableXmlNode.Expanded += MenuGroup_Expanded;
-                            oExpandableXmlNode.Header = menuGroup.Definition.Text;
+                            oMenuGroupSection.Expanded += MenuGroup_Expanded;
+                            oMenuGroupSection.Header = menuGroup.Definition.Text;
                             StackPanel oStackPanelForLayout = new StackPanel();
                             oStackPanelForLayout.Orientation = Orientation.Vertical;
 
@@ -449,13 +449,13 @@ namespace Ixvira.SmartRevit.Views
                             // The first group opens by default; only one can be open because
                             // multiple expands are off.
                             if (i == 1)
-                                oExpandableXmlNode.IsExpanded = true;
+                                oMenuGroupSection.IsExpanded = true;
 
                             foreach (DockableMenuItem menuItem in menuGroup.MenuItems)
                             {
                                 var oXPlorerItemCommand = new XPlorerItem();
 
-                                ((FrameworkElement)oXPlorerItemCommand).DataContext = menuItem;
+                                oXPlorerItemCommand.DataContext = menuItem;
 
                                 // Multi-line command text is flattened to one line to fit the
                                 // item.
@@ -474,8 +474,8 @@ namespace Ixvira.SmartRevit.Views
                                 oStackPanelForLayout.Children.Add(oXPlorerItemCommand);
                             }
 
-                            oExpandableXmlNode.Content = oStackPanelForLayout;
-                            oExplorerBar.Items.Add(oExpandableXmlNode);
+                            oMenuGroupSection.Content = oStackPanelForLayout;
+                            oExplorerBar.Items.Add(oMenuGroupSection);
                         }
                     }
                 }

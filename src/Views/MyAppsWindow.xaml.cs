@@ -88,7 +88,7 @@ namespace Ixvira.SmartRevit.Views
                 this.purchuasedApps = new AutoRefreshableCollectionViewSource(ApplicationControllers.MyApps.MyApps);
                 this.purchuasedApps.Filter = IsActivatedApp;
 
-                ((ListView)PurchasedAppsPanel).DataContext = this.purchuasedApps;
+                PurchasedAppsPanel.DataContext = this.purchuasedApps;
 
                 // Sorting by the group key first keeps the groups in alphabetical order. The
                 // second key orders tools by name within each group.
@@ -493,7 +493,7 @@ namespace Ixvira.SmartRevit.Views
                 // The expander is opened before focusing, because its content is not shown while
                 // it is collapsed.
                 this.appDescriptionExpanderHeader.IsExpanded = true;
-                this.myToolsActivateToolTextBox.BorderBrush = new SolidColorBrush(System.Windows.Media.Color.FromRgb(0x0, 0x0, 0xFF));
+                this.myToolsActivateToolTextBox.BorderBrush = new SolidColorBrush(System.Windows.Media.Colors.Blue);
                 this.myToolsActivateToolTextBox.BorderThickness = new System.Windows.Thickness(1);
                 this.myToolsActivateToolTextBox.Focusable = true;
                 // Logical focus is set within the activation box's focus scope, and keyboard focus

@@ -32,7 +32,7 @@ namespace Ixvira.SmartRevit.Views
                     Binding binding = new Binding();
                     binding.Source = ApplicationControllers.News.NewsSource;
 
-                    listViewHelpItems.SetBinding(ItemsControl.ItemsSourceProperty, binding);
+                    listViewNewsItems.SetBinding(ItemsControl.ItemsSourceProperty, binding);
                 }
             }
             catch

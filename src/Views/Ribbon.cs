@@ -248,12 +248,10 @@ namespace Ixvira.SmartRevit.Views
             {
                 // The icon's own width and height are used for both the source rectangle and the
                 // target size, so no scaling takes place.
-                System.Windows.Media.Imaging.BitmapSource img =
-                    System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(
                         Icon.Handle,
                         new Int32Rect(0, 0, Icon.Width, Icon.Height),
                         System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(Icon.Width, Icon.Height));
-                return img;
             }
 
             protected System.Windows.Media.Imaging.BitmapSource ConvertFromImage(Bitmap Image)

@@ -158,10 +158,6 @@ namespace Ixvira.SmartRevit.Views.Activation
                     document.DocumentPaginator.PageSize.Height / elementToExport.DesiredSize.Height);
                 page.LayoutTransform = new ScaleTransform(scale, scale);
 
-                var sizeOrig = elementToExport.DesiredSize;
-
-                var elementClone = elementToExport;
-
                 // The title comes from the window's Title and sits above the grid.
                 var titleLabel = new Label();
                 titleLabel.Content = Title;
@@ -173,7 +169,7 @@ namespace Ixvira.SmartRevit.Views.Activation
                 titleLabel.UpdateLayout();
                 var tableGridStackPanel = new StackPanel();
                 tableGridStackPanel.Children.Add(titleLabel);
-                tableGridStackPanel.Children.Add(elementClone);
+                tableGridStackPanel.Children.Add(elementToExport);
                 page.Children.Add(tableGridStackPanel);
 
                 ((IAddChild)pageContent).AddChild(page);

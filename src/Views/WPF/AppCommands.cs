@@ -535,8 +535,7 @@ namespace Ixvira.SmartRevit.Views.WPF
                 // XAML can bind an XmlNode from an XML data source; its InnerText holds the url.
                 if (param is XmlNode)
                 {
-                    XmlNode node = (XmlNode)param;
-                    param = node.InnerText;
+                    param = ((XmlNode)param).InnerText;
                 }
 
                 //if still not exist, try get from application settings
@@ -545,8 +544,7 @@ namespace Ixvira.SmartRevit.Views.WPF
                     param = Themes.ThemeManager.GetValue("LogoResourceToolTip"); 
                 }
 
-                string path = param.ToString();
-                HttpLinkLauncher.OpenLink(path);
+                HttpLinkLauncher.OpenLink(param.ToString());
             }
             catch { } //to be sure that no sting few here
         }
@@ -560,15 +558,13 @@ namespace Ixvira.SmartRevit.Views.WPF
             {
                 if (param is XmlNode)
                 {
-                    XmlNode node = (XmlNode)param;
-                    param = node.InnerText;
+                    param = ((XmlNode)param).InnerText;
                 }
 
                 //Open url only if not empty
                 if (param != null && !string.IsNullOrWhiteSpace(param.ToString()))
                 {
-                    string path = param.ToString();
-                    HttpLinkLauncher.OpenLink(path);
+                    HttpLinkLauncher.OpenLink(param.ToString());
                 }
             }
             catch { } //to be sure that no sting few here
@@ -584,8 +580,7 @@ namespace Ixvira.SmartRevit.Views.WPF
             {
                 if (param is XmlNode)
                 {
-                    XmlNode node = (XmlNode)param;
-                    param = node.InnerText;
+                    param = ((XmlNode)param).InnerText;
                 }
                 if (param != null && !string.IsNullOrWhiteSpace(param.ToString()))
                 {

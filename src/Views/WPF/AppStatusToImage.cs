@@ -280,7 +280,7 @@ namespace Ixvira.SmartRevit.Views.WPF
                 if (app != null)
                 {
                     if (ApplicationControllers.IsAppInRestartState(app.AppGUID))
-                        return Localization.GetString("labelRestart", "Restart");; //restart
+                        return Localization.GetString("labelRestart", "Restart"); //restart
 
                     switch (app.AppInstallStatus)
                     {
@@ -342,17 +342,13 @@ namespace Ixvira.SmartRevit.Views.WPF
             {
                 if (values != null && values.Length > 0)
                 {
-                    // This starting value is overwritten before it is used; anything other than an
-                    // app gives Collapsed.
-                    AppStoreStatus status = AppStoreStatus.Installed;
+                    // Anything other than an app gives Collapsed.
 
                     //two binding parameter version
                     SmartRevitAppBase app = values[0] as SmartRevitAppBase;
                     if (app != null)
                     {
-                        status = app.AppInstallStatus;
-
-                        switch (status)
+                        switch (app.AppInstallStatus)
                         {
                             case AppStoreStatus.Installed:
                             case AppStoreStatus.Update:
@@ -421,14 +417,10 @@ namespace Ixvira.SmartRevit.Views.WPF
             {
                 if (value != null)
                 {
-                    AppStoreStatus status = AppStoreStatus.Installed;
-
                     SmartRevitAppBase app = value as SmartRevitAppBase;
                     if (app != null)
                     {
-                        status = app.AppInstallStatus;
-
-                        switch (status)
+                        switch (app.AppInstallStatus)
                         {
                             case AppStoreStatus.Installed:
                             case AppStoreStatus.Update:
